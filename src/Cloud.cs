@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class Cloud : MonoBehaviour {
+    
+	void Start () {
+	    
+	}
+	
+	void Update () {
+	
+	}
+}

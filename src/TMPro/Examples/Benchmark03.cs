@@ -1,0 +1,55 @@
+using UnityEngine;
+using TMPro;
+using UnityEngine.UI; // Required when Using UI elements.
+
+namespace TMPro.Examples
+{
+    public class Benchmark03 : MonoBehaviour
+    {
+        public int SpawnType;
+        public int NumberOfNPC = 12;
+        public Font TheFont;
+
+        void Awake()
+        {
+
+        }
+
+        // Use this for initialization
+        void Start()
+        {
+
+            for (int i = 0; i < NumberOfNPC; i++)
+            {
+                // 0 spawns TextMeshPro objects; any other value spawns legacy TextMesh, which
+                // needs TheFont assigned.
+                if (SpawnType == 0)
+                {
+                    GameObject go = new GameObject();
+                    // All objects share the origin, so every glyph overlaps at one spot.
+                    go.transform.position = new Vector3(0, 0, 0);
+
+                    TextMeshPro text = go.AddComponent<TextMeshPro>();
+                    text.alignment = TextAlignmentOptions.Center;
+                    text.fontSize = 96;
+                    text.text = "@";
+                    text.color = new Color32(255, 255, 0, 255);
+                }
+                else
+                {
+                    GameObject go = new GameObject();
+                    go.transform.position = new Vector3(0, 0, 0);
+
+                    TextMesh textMesh = go.AddComponent<TextMesh>();
+                    // The renderer needs the font's own material to draw its glyphs.
+                    textMesh.GetComponent<Renderer>().sharedMaterial = TheFont.material;
+                    textMesh.font = TheFont;
+                    textMesh.anchor = TextAnchor.MiddleCenter;
+                    textMesh.fontSize = 96;
+                    textMesh.color = new Color32(255, 255, 0, 255);
+                    textMesh.text = "@";
+                }
+            }
+        }
+    }
+}
