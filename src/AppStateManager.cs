@@ -45,7 +45,7 @@ public class AppStateManager : Singleton<AppStateManager>
 			}
 			else if (this.IsInBootScreen)
 			{
-				if (BootManager.Instance.bootState >= BootManager.BootState.CONFIG_LOADED)
+				if (BootManager.Instance.bootState >= BootManager.BootState.ServerReadyToConnect)
 				{
 					Singleton<NetworkManager>.Instance.PingServer(null);
 				}

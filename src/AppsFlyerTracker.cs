@@ -100,7 +100,7 @@ public class AppsFlyerTracker : MonoBehaviour
 
 	public void SendConversionDataToServer()
 	{
-		if (AppsFlyerTracker.m_conversionDataJO == null || BootManager.Instance == null || BootManager.Instance.bootState < BootManager.BootState.COMPLETE)
+		if (AppsFlyerTracker.m_conversionDataJO == null || BootManager.Instance == null || BootManager.Instance.bootState < BootManager.BootState.AssetBundleManagerInitializing)
 		{
 			return;
 		}

@@ -88,6 +88,18 @@ public class BootManager : MonoBehaviour {
 	int loadingBarValueOnBundleDownloadStart;
 	ProgressBar loadingBar;
 
+	public enum BootState {
+		GameOpsReadyToConnect,
+		GameOpsConnecting,
+		GameOpsErrorOccured,
+		ServerReadyToConnect,
+		ServerConnecting,
+		ServerErrorOccured,
+		AssetBundleManagerInitializing,
+		DownloadingBundles,
+		Done
+	}
+
 	[System.NonSerialized]
 	public BootState bootState;
 

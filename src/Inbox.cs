@@ -65,7 +65,7 @@ public class Inbox : MonoBehaviour {
 		readyMessagesCount = 0;
 
 		// Block interaction until icons are ready
-		m_overlayUI.Show();
+		m_overlayUI.Show(true);
 		foreach (JSONObject message in messages) {
 			// Create instance of InboxItem
 			GameObject item = AssetUtils.GetGameObject("UI/Inbox/InboxItem");
@@ -147,7 +147,7 @@ public class Inbox : MonoBehaviour {
 
 	void ShowMessages() {
 		// Allow interaction
-		m_overlayUI.Hide();
+		m_overlayUI.Hide(true);
 
 		// Show close button
 		m_closeButtonBG.enabled = true;

@@ -135,7 +135,7 @@ public class MapManager : MonoBehaviour {
 		islandViewManager.Init(UserState.CurrentPlayer, true, HomeIsland);
 
 		playerUI = AssetUtils.GetGameObject("UI/PlayerUI").GetComponent<PlayerUI>();
-		playerUI.Init(UserState.CurrentPlayer);
+		playerUI.Init(UserState.CurrentPlayer, false);
 		playerUI.transform.parent = islandViewManager.IslandManager.transform;
 		playerUI.transform.localPosition = new Vector3(0.25f, 9.8f, 0);
 

@@ -209,7 +209,7 @@ public class Shop : UnityEngine.MonoBehaviour {
         foreach (StoreItemConfig config in GameConfig.Instance.storeItems.Values) {
             // Only consumable products are shown as spin packs; every ready one sets the flag, so
             // a later retry never adds duplicates.
-            if (config.productType == UnityEngine.Purchasing.ProductType.Consumable) {
+            if (config.productType == ProductType.SpinsPack) {
                 IAPStoreItem storeItem = new IAPStoreItem(config);
                 if (storeItem.IsInitiatedFromStore) {
                     m_isSpinsSectionInitiated = true;

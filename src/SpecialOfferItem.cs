@@ -132,7 +132,7 @@ public class SpecialOfferItem : MonoBehaviour
 		UIManager.Instance.DisableAutomaticUIUpdates();
 
 		// Show overlay loading UI (to prevent collection etc.)
-		UIManager.Instance.ShowOverlayUI(showLoadingAnimation: false);
+		UIManager.Instance.ShowOverlayUI(false);
 
 		// Hook up Purchase callbacks
 		Purchaser.Instance.PurchaseCompleteWithResponse += OnPurchaseComplete;
