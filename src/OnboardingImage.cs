@@ -1,0 +1,8 @@
+/// <summary>
+/// Picture of the onboarding helper; the number picks the sprite "UI/Sprites/helper_<number>".
+/// </summary>
+public enum OnboardingImage
+{
+	Happy,
+	Lightning
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Side bar buttons in display order; Map has no button of its own.
+/// </summary>
+public enum SideNavigationButton
+{
+	Wheel,
+	Island,
+	Map,
+	Friends
+}

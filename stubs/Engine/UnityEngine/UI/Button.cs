@@ -1,0 +1,14 @@
+// Stand-in for Unity UI's Button (UnityEngine.UI)
+using System;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+	public class Button : Selectable
+	{
+		[Serializable]
+		public class ButtonClickedEvent : UnityEvent { }
+
+		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+	}
+}
