@@ -1,12 +1,13 @@
 using System;
 using UnityEngine;
+using UnityEngine.UI;
 using DG.Tweening;
 
 /// <summary>
-/// The wheel's rewarded video offer (shown by WatchAd). The offer is open when the product's
-/// cooldown (UserState.canWatchRewardedVideoTimes) has passed; it can be played once Heyzap has an
-/// ad loaded. A reward that the server granted for an ad watched before the app closed comes back
-/// at initialize and is played when the wheel starts.
+/// The wheel's rewarded video offer: its button opens the WatchAd popup for it. The offer is open
+/// when the product's cooldown (UserState.canWatchRewardedVideoTimes) has passed; it can be played
+/// once Heyzap has an ad loaded. A reward that the server granted for an ad watched before the app
+/// closed comes back at initialize and is played when the wheel starts.
 /// </summary>
 public class FreeOffer : MonoBehaviour
 {
@@ -22,6 +23,19 @@ public class FreeOffer : MonoBehaviour
 	{
 		initializedRewardAmount = productAmount;
 		initializedRewardType = productType;
+	}
+
+	void Awake()
+	{
+		GetComponent<Button>().onClick.AddListener(ShowWatchAdPopup);
+	}
+
+	void ShowWatchAdPopup()
+	{
+		GameObject popup = AssetUtils.GetGameObject("UI/Popups/WatchAd");
+		popup.name = "WatchAd";
+		popup.GetComponent<WatchAd>().Init(this);
+		UIManager.Instance.PushPopupUI(popup);
 	}
 
 	void Start()

@@ -58,6 +58,8 @@ public class GameManager : MonoBehaviour {
 			islandView.Show(0.5f);
 		}
 		roulette.InitSpecialOffer();
+		// The pending popups start once the screen has come in.
+		DOVirtual.DelayedCall(1f, ShowNextPopup);
 	}
 
 	/// <summary>
@@ -154,6 +156,60 @@ public class GameManager : MonoBehaviour {
 		} else if (player.newFbFriends.Length > 0) {
 			UIManager.Instance.InitNewFriendsPopup();
 			UIManager.Instance.ShowNewFriendsPopup();
+		} else if (IsIslandCompletePending()) {
+			// The celebration plays over the island, so the wheel or the map gives way to it first.
+			float delay = 0f;
+			if (currentScreen != ScreenType.Island) {
+				NavigationButtonPressed(SideNavigationButton.Island);
+				delay = 2f;
+			}
+			DOVirtual.DelayedCall(delay, () => AssetUtils.GetGameObject("Island/IslandCompletePopup").GetComponent<IslandCompletePopup>().Init());
+		} else if (IsPromptDue(player.RatePopupState, GameConfig.Instance.rateUsPopupBuildingsPurchased) && !player.neverShowRatePopup) {
+			AssetUtils.GetGameObject("UI/Popups/RateUs");
+		} else if (IsPromptDue(player.LikePopupState, GameConfig.Instance.likeUsPopupBuildingsPurchased)) {
+			AssetUtils.GetGameObject("UI/Popups/LikeUs");
+		} else {
+			StartTutorial();
+		}
+	}
+
+	/// <summary>
+	/// A complete island moves the player on; the last one plays its all-done celebration once.
+	/// </summary>
+	bool IsIslandCompletePending() {
+		IslandState island = UserState.CurrentPlayer.currIsland;
+		bool isLastIsland = GameConfig.Instance.islandOrder[GameConfig.Instance.islandOrder.Count - 1] == island.islandName;
+		return island.IslandComplete && (!isLastIsland || PlayerPrefs.GetInt("AllDoneMessageShown") == 0);
+	}
+
+	/// <summary>
+	/// A prompt's state is the index of the next buildings-purchased threshold it waits for: each
+	/// showing moves it on, -1 (done) and past the last threshold end it.
+	/// </summary>
+	static bool IsPromptDue(int state, System.Collections.Generic.List<int> thresholds) {
+		return state >= 0 && state < thresholds.Count && UserState.CurrentPlayer.buildingsPurchased >= thresholds[state];
+	}
+
+	/// <summary>
+	/// The island tutorial, one step after another: welcome, the first building, the way to the
+	/// wheel; the map once a second island is reached.
+	/// </summary>
+	void StartTutorial() {
+		TutorialManager tutorial = TutorialManager.Instance;
+		if (currentScreen != ScreenType.Island) {
+			return;
+		}
+		// Each step's callback runs before the manager lets go of that step, so the next one
+		// starts a moment later.
+		System.Action next = () => DOVirtual.DelayedCall(0.5f, StartTutorial);
+		if (!tutorial.IsTutorialStepCompleted(TutorialStep.Welcome)) {
+			tutorial.StartTutorialStep(TutorialStep.Welcome, next);
+		} else if (!tutorial.IsTutorialStepCompleted(TutorialStep.Build)) {
+			tutorial.StartTutorialStep(TutorialStep.Build, next);
+		} else if (!tutorial.IsTutorialStepCompleted(TutorialStep.GoToWheel)) {
+			tutorial.StartTutorialStep(TutorialStep.GoToWheel);
+		} else if (ShouldShowMapTutorial()) {
+			tutorial.StartTutorialStep(TutorialStep.NavigateToMap);
 		}
 	}
 

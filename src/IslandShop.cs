@@ -75,6 +75,8 @@ public class IslandShop : MonoBehaviour {
 		isOpen = false;
 		panel.transform.DOKill();
 		panel.transform.DOScale(0f, duration).SetEase(Ease.InBack).OnComplete(() => panel.SetActive(false));
+		// The build step, which opened the shop, ends when the shop is closed.
+		TutorialManager.Instance.FinishTutorialStep(TutorialStep.Build);
 	}
 
 	/// <summary>

@@ -38,7 +38,12 @@ public class Roulette : MonoBehaviour {
 		}
 		UserState player = UserState.CurrentPlayer;
 		if (state != State.Disabled) {
+			State previous = state;
 			state = player.spinsBalance > 0 ? State.Idle : State.NoSpins;
+			// Running out of spins offers the spins shop.
+			if (state == State.NoSpins && previous == State.Idle) {
+				UIManager.Instance.ShowOutOfSpinsPopup();
+			}
 		}
 		spinsBalanceUI.SpinsCount = player.spinsBalance;
 		// The next refill lands at spinsRefillTime while the balance is under the maximum.
@@ -48,6 +53,9 @@ public class Roulette : MonoBehaviour {
 	public void Show(bool animateButtons, bool showBars) {
 		gameObject.SetActive(true);
 		state = UserState.CurrentPlayer.spinsBalance > 0 ? State.Idle : State.NoSpins;
+		if (state == State.NoSpins) {
+			UIManager.Instance.ShowOutOfSpinsPopup();
+		}
 		ShowWheelUIButtons(animateButtons);
 		if (showBars) {
 			DOVirtual.DelayedCall(0.3f, () => {

@@ -16,6 +16,7 @@ public class ShopButton : MonoBehaviour {
 
     public bool displaySpecialOfferBubbleOnShow;
     public bool startTutorialOnShow;
+    bool m_isDisplayStarted;
 
     public static ShopButton Instance { get; private set; }
     public bool Visible { get; private set; }
@@ -50,6 +51,21 @@ public class ShopButton : MonoBehaviour {
         // under UIRoot.
         transform.SetParent(GameObject.Find("UIRoot").transform, false);
         GetComponentInChildren<Canvas>().worldCamera = GameManager.Instance.uiCamera;
+    }
+
+    void Update () {
+        // The button comes once the configured time has passed since the first island was
+        // completed: the first time through its tutorial step, which shows it.
+        UserState player = UserState.CurrentPlayer;
+        if (m_isDisplayStarted || player.firstIslandCompleteTime == 0
+            || GameState.Instance.EstimatedServerTime < player.firstIslandCompleteTime + GameConfig.Instance.timeBetweenFirstIslandCompleteAndShopButtonDisplay) return;
+
+        m_isDisplayStarted = true;
+        if (TutorialManager.Instance.IsTutorialStepCompleted(TutorialStep.ShopButton)) {
+            Show();
+        } else {
+            StartTutorial();
+        }
     }
 
     public void Show () {

@@ -1,52 +1,40 @@
-using UnityEngine;
-using DG.Tweening;
+using DarkTonic.MasterAudio;
 
 /// <summary>
-/// Game-wide sound state kept across scenes: the background music volume (0 to 1) and whether
-/// sound is held while the game waits for a reboot. The sound groups themselves play through
-/// MasterAudio.
+/// Game-wide sound state kept across scenes, played through MasterAudio: the background music
+/// volume and the mixer held while the game waits for a reboot.
 /// </summary>
 public class SoundManager : Singleton<SoundManager>
 {
-	public float BackgroundMusicVolume { get; private set; }
-	public bool IsWaitingForReboot { get; private set; }
-
-	private Tweener musicFade;
-
+	/// <summary>
+	/// At each boot the music starts at full volume.
+	/// </summary>
 	public void Init()
 	{
-		BackgroundMusicVolume = 1f;
-		IsWaitingForReboot = false;
+		MasterAudio.PlaylistMasterVolume = 1f;
 	}
 
 	/// <summary>
-	/// Moves the music volume to volume over duration seconds of game time.
+	/// Moves the music volume to volume over duration seconds.
 	/// </summary>
 	public void FadeBackgroundMusic(float volume, float duration)
 	{
-		if (musicFade != null)
-			musicFade.Kill();
-		musicFade = DOTween.To(() => BackgroundMusicVolume, v => BackgroundMusicVolume = v, volume, duration);
+		MasterAudio.FadePlaylistToVolume(volume, duration);
 	}
 
 	/// <summary>
-	/// The game is frozen until it reboots: sound is held and fades stop where they are.
+	/// The game is frozen until it reboots: every sound is held where it is.
 	/// </summary>
 	public void WaitForReboot()
 	{
-		IsWaitingForReboot = true;
-		if (musicFade != null)
-			musicFade.Kill();
+		MasterAudio.PauseMixer();
 	}
 
 	/// <summary>
-	/// The game starts over from the boot scene with the music at full volume.
+	/// The game starts over from the boot scene: the held sounds are dropped.
 	/// </summary>
 	public void Reboot()
 	{
-		if (musicFade != null)
-			musicFade.Kill();
-		musicFade = null;
-		Init();
+		MasterAudio.StopMixer();
 	}
 }

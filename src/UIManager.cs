@@ -110,6 +110,7 @@ public class UIManager : MonoBehaviour {
                 lastSetBadgesTime = UnityEngine.Time.time;
                 navigationBar.SetBadge(SideNavigationButton.Wheel, UserState.CurrentPlayer.spinsBalance, true);
                 navigationBar.SetBadge(SideNavigationButton.Friends, UserState.CurrentPlayer.giftsPendingAmount, false);
+                ShopButton.Instance.SetBadge();
                 // An island that is complete and not the last entry in islandOrder shows a badge
                 // of 1; otherwise the badge counts the items available in the island shop.
                 if (UserState.CurrentPlayer.currIsland.IslandComplete && GameConfig.Instance.islandOrder[GameConfig.Instance.islandOrder.Count - 1] != UserState.CurrentPlayer.currIsland.islandName) {

@@ -58,6 +58,9 @@ public static class Player
 	{
 		if (scene.name == "boot")
 		{
+			// The input's EventSystem is kept across scenes: ErrorHandler picks it up at boot.
+			if (EventSystem.current == null)
+				UnityEngine.Object.DontDestroyOnLoad(new GameObject("EventSystem").AddComponent<EventSystem>().gameObject);
 			var boot = new GameObject("BootManager");
 			boot.SetActive(false);
 			var manager = boot.AddComponent<BootManager>();
@@ -74,7 +77,6 @@ public static class Player
 			new GameObject("UICamera").AddComponent<Camera>();
 			new GameObject("Main Camera").AddComponent<Camera>();
 			new GameObject("PerspectiveUICamera").AddComponent<Camera>();
-			new GameObject("EventSystem").AddComponent<EventSystem>();
 			new GameObject("GameManager").AddComponent<GameManager>();
 		}
 		Console.WriteLine("[Player] scene " + scene.name + " loaded");

@@ -120,6 +120,9 @@ class Game
 				return (false, "session_invalid", new JsonObject());
 		}
 		Refill(u);
+		// A session starts active: the client's idle check counts from the initialize reply.
+		if (endPoint == "initialize")
+			u.State["lastActiveTime"] = now();
 		string reason = handler(u, f, data);
 		if (reason != null)
 			return (false, reason, new JsonObject());

@@ -22,6 +22,8 @@ public class ServerHost
 	/// <summary>Seconds added to the server clock (tests move time forward for cooldowns and refills).</summary>
 	public int TimeOffset { get; set; }
 	public int Now => (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds() + TimeOffset;
+	/// <summary>While true, requests are received but not answered (tests stall the connection).</summary>
+	public volatile bool Hold;
 
 	ServerHost(int port, string minClientVersion)
 	{
@@ -99,6 +101,8 @@ public class ServerHost
 				body = reader.ReadToEnd();
 			var fields = Form.Parse(context.Request.Url.Query, context.Request.ContentType, body);
 			string endPoint = context.Request.Url.AbsolutePath.Trim('/');
+			while (Hold)
+				Thread.Sleep(10);
 			byte[] reply = Encoding.UTF8.GetBytes(Answer(endPoint, fields));
 			context.Response.ContentType = "application/json";
 			context.Response.ContentLength64 = reply.Length;

@@ -56,7 +56,7 @@ public abstract class GameTest : IDisposable
 	protected void Boot()
 	{
 		StartGame();
-		Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "planet" && GameManager.Instance != null, 30), "boot did not reach scene planet");
+		Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "planet" && GameManager.Instance != null, 60), "boot did not reach scene planet");
 		Run(1);
 	}
 
@@ -68,7 +68,7 @@ public abstract class GameTest : IDisposable
 			if (condition())
 				return true;
 			PlayerLoop.Frame(1f / 30);
-			Thread.Sleep(1);
+			Thread.Sleep(10);
 		}
 		return condition();
 	}

@@ -1,5 +1,6 @@
-// Stand-in for Master Audio (DarkTonic.MasterAudio): records the sounds asked for
+// Stand-in for Master Audio (DarkTonic.MasterAudio): records the sounds and mixer changes asked for
 using System.Collections.Generic;
+using DG.Tweening;
 using UnityEngine;
 
 namespace DarkTonic.MasterAudio
@@ -11,7 +12,26 @@ namespace DarkTonic.MasterAudio
 
 		static MasterAudio()
 		{
-			PlayerLoop.Resetting += () => PlayedSounds.Clear();
+			PlayerLoop.Resetting += () => { PlayedSounds.Clear(); PlaylistMasterVolume = 1f; };
+		}
+
+		/// <summary>Volume of the music playlists, 0 to 1.</summary>
+		public static float PlaylistMasterVolume { get; set; } = 1f;
+
+		public static void FadePlaylistToVolume(float targetVolume, float fadeTime)
+		{
+			Debug.Log("[MasterAudio] music fades to " + targetVolume + " in " + fadeTime + " s");
+			DOTween.To(() => PlaylistMasterVolume, v => PlaylistMasterVolume = v, targetVolume, fadeTime);
+		}
+
+		public static void PauseMixer()
+		{
+			Debug.Log("[MasterAudio] mixer paused");
+		}
+
+		public static void StopMixer()
+		{
+			Debug.Log("[MasterAudio] mixer stopped");
 		}
 
 		public static bool PlaySoundAndForget(string sType, float volumePercentage = 1, float? pitch = null, float delaySoundTime = 0, string variationName = null)

@@ -1,0 +1,151 @@
+using System;
+using System.Linq;
+using Facebook.Unity;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class FriendsTests : GameTest
+{
+	const string Board = "UIRoot/Leaderboard(Clone)";
+	const string Content = Board + "/Canvas/ScrollView/Content";
+
+	static Transform[] Active(string path) => GameObject.Find(path) == null ? new Transform[0] :
+		GameObject.Find(path).transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).ToArray();
+
+	/// <summary>The shown rows as "rank name".</summary>
+	static string[] Rows() => Active(Content).Where(t => t.GetComponent<LeaderboardFriend>() != null)
+		.Select(t => t.Find("Number").GetComponent<Text>().text + " " + t.Find("PlayerName").GetComponent<Text>().text).ToArray();
+
+	static string[] Podium() => Active(Content + "/Top").Select(t => t.Find("PlayerName").GetComponent<Text>().text).ToArray();
+
+	static Transform Row(string name) => Active(Content).First(t => t.GetComponent<LeaderboardFriend>() != null && t.Find("PlayerName").GetComponent<Text>().text == name);
+
+	static bool Shown(string item) => GameObject.Find(Content + "/" + item) != null;
+
+	void OpenLeaderboard()
+	{
+		GameManager.Instance.NavigationButtonPressed(SideNavigationButton.Friends);
+		Assert.True(RunUntil(() => Rows().Length > 0));
+	}
+
+	void ConnectFacebook()
+	{
+		bool? connected = null;
+		FacebookConnect.ConnectWithCallback(r => connected = r);
+		Assert.True(RunUntil(() => connected != null));
+		Assert.True(connected);
+	}
+
+	[Fact]
+	public void LeaderboardListsPlayersByRankWithPodiumAndTheItemForTheLoginState()
+	{
+		Boot();
+		string me = UserState.CurrentPlayer.userName;
+		OpenLeaderboard();
+
+		// Not on Facebook: the global tab opens; the friends tab only offers to connect.
+		// (the guest players that other boots made rank after the seeded ones, with the player among them)
+		string[] rows = Rows();
+		Assert.Equal(new[] { "1 Zeus Thunder", "2 Anubis Sands", "3 Thor Hammer", "4 Athena Owl" }, rows.Take(4));
+		Assert.Equal(rows.Length, rows.Where((r, i) => r.StartsWith(i + 1 + " ")).Count());
+		Assert.Contains(rows, r => r.EndsWith(" " + me));
+		Assert.Equal(new[] { "Zeus T", "Anubis S", "Thor H" }, Podium());
+		Assert.False(Shown("FBConnectItem(Clone)"));
+		Click(Board + "/Canvas/FriendsTab");
+		Assert.Empty(Rows());
+		Assert.True(Shown("FBConnectItem(Clone)"));
+
+		// Connecting from the item rebuilds the board with the Facebook friends and the invite item.
+		Click(Content + "/FBConnectItem(Clone)/Button");
+		Assert.True(RunUntil(() => Shown("FBInviteItem(Clone)")));
+		Assert.Equal(new[] { "1 Zeus Thunder", "2 Anubis Sands", "3 Athena Owl", "4 " + me }, Rows());
+		Assert.Equal(new[] { "Zeus T", "Anubis S", "Athena O" }, Podium());
+		Assert.False(Shown("FBConnectItem(Clone)"));
+		Click(Board + "/Canvas/GlobalTab");
+		Assert.Equal(rows, Rows());
+		Assert.False(Shown("FBInviteItem(Clone)"));
+	}
+
+	[Fact]
+	public void SendingAGiftDisablesTheButtonUntilTheCooldown()
+	{
+		Boot();
+		ConnectFacebook();
+		OpenLeaderboard();
+
+		// Zeus sent a gift on connect: accepting it credits the spins and sends one back.
+		Button zeus = Row("Zeus Thunder").Find("Button").GetComponent<Button>();
+		Assert.Equal(Localize.Get("accept_and_send"), zeus.transform.Find("ActiveText").GetComponent<Text>().text);
+		int spins = UserState.CurrentPlayer.spinsBalance;
+		zeus.onClick.Invoke();
+		Assert.True(GameObject.Find("SpinsBurstPSAcceptOne(Clone)") != null);
+		Assert.True(RunUntil(() => UserState.CurrentPlayer.spinsBalance == spins + 5));
+
+		Button athena = Row("Athena Owl").Find("Button").GetComponent<Button>();
+		Assert.Equal(Localize.Get("send_gift"), athena.transform.Find("ActiveText").GetComponent<Text>().text);
+		Assert.True(athena.interactable);
+		athena.onClick.Invoke();
+		Assert.True(RunUntil(() => athena.transform.Find("UnactiveText").gameObject.activeSelf));
+		Assert.False(athena.interactable);
+		Assert.False(zeus.interactable);
+
+		// Reopened within the cooldown the buttons stay off; after it they are on again.
+		Leaderboard.Instance.Init();
+		Assert.True(RunUntil(() => !athena && Rows().Length > 0));
+		Assert.False(Row("Athena Owl").Find("Button").GetComponent<Button>().interactable);
+		Server.TimeOffset = GameConfig.Instance.friendSpinsGiftCooldown + 60;
+		Leaderboard.Instance.Init();
+		Assert.True(RunUntil(() => Rows().Length > 0 && Row("Athena Owl").Find("Button").GetComponent<Button>().interactable));
+		Assert.True(Row("Zeus Thunder").Find("Button").GetComponent<Button>().interactable);
+	}
+
+	[Fact]
+	public void ConnectingFacebookGrantsTheRewardOnceAndAClaimedAccountRestoresIt()
+	{
+		Boot();
+		int packs = UserState.CurrentPlayer.spinPacks;
+		ConnectFacebook();
+		Assert.Equal(packs + GameConfig.Instance.fbConnectReward.amount, UserState.CurrentPlayer.spinPacks);
+		Assert.Equal("fb-player", UserState.CurrentPlayer.fbUserID);
+
+		FacebookConnect.Disconnect();
+		Assert.False(FB.IsLoggedIn);
+		ConnectFacebook();
+		Assert.Equal(packs + GameConfig.Instance.fbConnectReward.amount, UserState.CurrentPlayer.spinPacks);
+
+		// An account that another game already holds: the restored message, then a reboot as that player.
+		Environment.SetEnvironmentVariable("FB_USER", "zeus");
+		try
+		{
+			FacebookConnect.ConnectWithCallback(r => Assert.Fail("no callback on a restored account"));
+			Assert.True(RunUntil(() => GameObject.Find("UIRoot/PopupsRoot/Message(Clone)/Canvas/Frame/Button") != null));
+			Assert.Equal(Localize.Get("game_restored"), Find("UIRoot/PopupsRoot/Message(Clone)/Canvas/Frame/Title").GetComponent<Text>().text);
+			Click("UIRoot/PopupsRoot/Message(Clone)/Canvas/Frame/Button");
+			Assert.True(RunUntil(() => UserState.CurrentPlayer != null && UserState.CurrentPlayer.userID == "player-zeus", 30));
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("FB_USER", null);
+		}
+	}
+
+	[Fact]
+	public void RowsShowASavedPictureAndRefetchOneOlderThanAWeek()
+	{
+		Boot();
+		Texture2DLoadSave.Save(new Texture2D(150, 120), "fb-zeus");
+		Texture2DLoadSave.Save(new Texture2D(150, 120), "fb-athena");
+		PlayerPrefsX.SetLong("fb-athena_t", DateTime.Now.AddDays(-8).ToBinary());
+		OpenLeaderboard();
+
+		Texture zeus = Row("Zeus Thunder").Find("PlayerIcon").GetComponent<RawImage>().texture;
+		Assert.Equal(150, zeus.width);
+		Assert.Equal(120, zeus.height);
+		Assert.Same(zeus, Find(Content + "/Top").transform.Cast<Transform>().First(t => t.gameObject.activeSelf)
+			.Find("PlayerImage/IconMask/Icon").GetComponent<RawImage>().texture);
+		// The week-old one was asked for again, and the sign-in stand-in has no picture to give.
+		Run(0.5f);
+		Assert.Null(Row("Athena Owl").Find("PlayerIcon").GetComponent<RawImage>().texture);
+	}
+}
