@@ -75,7 +75,8 @@ public static class Player
 		{
 			new GameObject("UIRoot").AddComponent<Canvas>();
 			new GameObject("UICamera").AddComponent<Camera>();
-			new GameObject("Main Camera").AddComponent<Camera>();
+			// The world camera starts where MapManager zooms back to for the island view.
+			new GameObject("Main Camera").AddComponent<Camera>().transform.position = new Vector3(0f, 0f, 77.5f);
 			new GameObject("PerspectiveUICamera").AddComponent<Camera>();
 			new GameObject("GameManager").AddComponent<GameManager>();
 		}
