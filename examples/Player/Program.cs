@@ -169,15 +169,10 @@ public static class Player
 		}
 		else
 		{
-			foreach (var root in SceneRoots())
-				Tree(root, 0, text);
+			foreach (var root in SceneManager.GetActiveScene().GetRootGameObjects())
+				Tree(root.transform, 0, text);
 		}
 		return text.ToString();
-	}
-
-	static Transform[] SceneRoots()
-	{
-		return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).ToArray();
 	}
 
 	static void Tree(Transform t, int depth, StringBuilder text)
@@ -197,13 +192,6 @@ public static class Player
 		text.AppendLine();
 		foreach (Transform child in t)
 			Tree(child, depth + 1, text);
-	}
-
-	/// <summary>Runs frames for the given seconds of game time with a fixed step (tests) .</summary>
-	public static void Run(float seconds, float step = 1f / 30f)
-	{
-		for (float t = 0; t < seconds; t += step)
-			PlayerLoop.Frame(step);
 	}
 
 	static void Main(string[] args)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using System.Threading;
 using GameServer;
 using UnityEngine;
@@ -58,6 +59,21 @@ public abstract class GameTest : IDisposable
 		StartGame();
 		Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "planet" && GameManager.Instance != null, 60), "boot did not reach scene planet");
 		Run(1);
+	}
+
+	/// <summary>A user made on the server beforehand: (id, token).</summary>
+	protected (string, string) NewUser()
+	{
+		var data = JsonNode.Parse(Server.Answer("initialize", new Dictionary<string, string> { ["clientVersion"] = ServerHost.CurrentClientVersion }))["data"];
+		return ((string)data["userState"]["id"], (string)data["userToken"]);
+	}
+
+	/// <summary>Boots as a user already on the server, as a device that saved its id and token.</summary>
+	protected void BootAs(string id, string token)
+	{
+		PlayerPrefs.SetString("userID", id);
+		PlayerPrefs.SetString("userToken", token);
+		Boot();
 	}
 
 	/// <summary>Runs frames (1/30 s of game time each, with real time for the server's replies) until the condition holds.</summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
-using GameServer;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -33,13 +32,6 @@ public class LifecycleTests : GameTest
 	static string MessageTitle() => GameObject.Find(MessagePath + "/Title")?.GetComponent<Text>().text;
 
 	int Sent(string endPoint) => log.Count(l => l.EndsWith("Sending request: " + endPoint));
-
-	/// <summary>A user made on the server beforehand: (id, token).</summary>
-	(string, string) NewUser()
-	{
-		var data = JsonNode.Parse(Server.Answer("initialize", new Dictionary<string, string> { ["clientVersion"] = ServerHost.CurrentClientVersion }))["data"];
-		return ((string)data["userState"]["id"], (string)data["userToken"]);
-	}
 
 	/// <summary>The game comes back in after a reboot: scene boot, then planet with a new main screen.</summary>
 	void AssertRebootsBackIn()
@@ -192,9 +184,7 @@ public class LifecycleTests : GameTest
 	{
 		var (id, token) = NewUser();
 		Server.EditUser(id, s => s["tutorialState"]["wheelButtonHighlighted"] = true);
-		PlayerPrefs.SetString("userID", id);
-		PlayerPrefs.SetString("userToken", token);
-		Boot();
+		BootAs(id, token);
 		Func<string, string> state = name => Find(Panel + "/" + name).GetComponent<Text>().text;
 
 		Click("UIRoot/RouletteUI/Canvas/SettingsButton");

@@ -1,7 +1,5 @@
-using System.Collections.Generic;
 using System.Text.Json.Nodes;
 using DG.Tweening;
-using GameServer;
 using UnityEngine;
 using Xunit;
 
@@ -13,8 +11,7 @@ public class NavigationTests : GameTest
 	/// <summary>A player past the tutorial and the first popups, on Egypt after completing Greek.</summary>
 	void BootPlayerOnSecondIsland()
 	{
-		var data = JsonNode.Parse(Server.Answer("initialize", new Dictionary<string, string> { ["clientVersion"] = ServerHost.CurrentClientVersion }))["data"];
-		string id = (string)data["userState"]["id"];
+		var (id, token) = NewUser();
 		Server.EditUser(id, user =>
 		{
 			var tutorial = new JsonObject();
@@ -29,9 +26,7 @@ public class NavigationTests : GameTest
 				greek["upgradeLevels"][zone] = 3;
 			user["islands"] = new JsonArray(greek, JsonNode.Parse("{\"islandName\":\"Egypt\",\"upgradeLevels\":{\"Temple\":0,\"Houses\":0,\"Farm\":0,\"Statue\":0},\"lastResourceCollectionTime\":-1}"));
 		});
-		PlayerPrefs.SetString("userID", id);
-		PlayerPrefs.SetString("userToken", (string)data["userToken"]);
-		Boot();
+		BootAs(id, token);
 		Run(2);
 	}
 
