@@ -63,6 +63,15 @@ public class GameManager : MonoBehaviour {
 	}
 
 	/// <summary>
+	/// The map tutorial that a move to a new island asks for starts once the island screen is free.
+	/// </summary>
+	void Update() {
+		if (MapManager.Instance.shouldDisplayMapTutorial && currentScreen == ScreenType.Island && UIManager.Instance.IsUIInteractionsEnabled) {
+			MapManager.Instance.StartTutorial();
+		}
+	}
+
+	/// <summary>
 	/// Pixels of the UI camera per world unit: its pixel height over its orthographic height.
 	/// </summary>
 	public float UIPixelsPerUnit() {
@@ -86,6 +95,9 @@ public class GameManager : MonoBehaviour {
 				UIManager.Instance.navigationBar.Hide(true);
 				roulette.Dismiss();
 				MapManager.Instance.gameObject.SetActive(true);
+				// The island view's Z, which a trip through the map may have left at the map's.
+				Vector3 cameraPosition = worldCamera.transform.position;
+				worldCamera.transform.position = new Vector3(cameraPosition.x, cameraPosition.y, MapManager.Instance.IslandViewCameraZ);
 				// Shows the island view, and with it the bars, after the cloud has passed.
 				MapManager.Instance.GoFromWheelToIsland();
 				currentScreen = ScreenType.Island;
@@ -138,9 +150,13 @@ public class GameManager : MonoBehaviour {
 
 	/// <summary>
 	/// Shows the first pending popup that nothing else opens; each of them calls this again when
-	/// it closes.
+	/// it closes. The queue moves on a frame later, once the popup that calls this has closed.
 	/// </summary>
 	public void ShowNextPopup() {
+		DOVirtual.DelayedCall(0f, ShowPendingPopup);
+	}
+
+	void ShowPendingPopup() {
 		UserState player = UserState.CurrentPlayer;
 		if (IAPStoreItemBehaviour.ShouldDisplayRestoredAnimation()) {
 			IAPStoreItemBehaviour.DisplayRestoredAnimation();

@@ -16,7 +16,7 @@ public class MapManager : MonoBehaviour {
 
 	private readonly int IslandsOffsetX = 20;
 
-	private readonly float IslandViewCameraZ = 77.5f;
+	public readonly float IslandViewCameraZ = 77.5f;
 	private readonly float MapViewCameraZ = 60;
 	private readonly float MapViewCameraY = 0.0f;
 	private readonly float FogIslandY = -45;
@@ -382,6 +382,8 @@ public class MapManager : MonoBehaviour {
 	}
 
     public void StartTutorial() {
+		shouldDisplayMapTutorial = false;
+		TutorialManager.Instance.StartTutorialStep(TutorialStep.NavigateToMap);
 	}
 
 	void Update()
@@ -488,6 +490,7 @@ public class MapManager : MonoBehaviour {
 			DOVirtual.DelayedCall(0.1f, delegate()
 			{
 				UIManager.Instance.EnableUIInteractions(UIInteractionDisableKey.IslandComplete);
+				UIManager.Instance.EnableAutomaticUIUpdates();
 
 				this.shouldDisplayMapTutorial = !TutorialManager.Instance.IsTutorialStepCompleted(TutorialStep.NavigateToMap);
 

@@ -119,10 +119,11 @@ public class Roulette : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// A new special offer the player has not seen is announced by the shop button's bubble.
+	/// A new special offer the player has not seen is announced by the shop button's bubble, unless
+	/// a bubble already waits for the button's pop-in.
 	/// </summary>
 	public void InitSpecialOffer() {
-		if (UserState.CurrentPlayer.HaveSpecialOffer() && !(UserState.CurrentPlayer.specialOffer.ContainsKey("is_shown") && UserState.CurrentPlayer.specialOffer.GetBoolean("is_shown"))) {
+		if (!ShopButton.Instance.displaySpecialOfferBubbleOnShow && UserState.CurrentPlayer.HaveSpecialOffer() && !(UserState.CurrentPlayer.specialOffer.ContainsKey("is_shown") && UserState.CurrentPlayer.specialOffer.GetBoolean("is_shown"))) {
 			ShopButton.Instance.ShowSpecialOfferBubble();
 		}
 	}

@@ -72,7 +72,7 @@ public class NavigationTests : GameTest
 	}
 
 	[Fact]
-	public void BackKeyFromTheMapReturnsToTheWheel()
+	public void BackKeyFromTheMapReturnsToTheWheelAndTheIslandComesBackAtItsZ()
 	{
 		BootPlayerOnSecondIsland();
 		Click(NavBar + "Island");
@@ -86,5 +86,10 @@ public class NavigationTests : GameTest
 
 		Assert.Equal(ScreenType.Wheel, GameManager.Instance.currentScreen);
 		Assert.False(MapManager.Instance.gameObject.activeSelf);
+
+		// The island comes back at the island view's Z, not the map's.
+		Click(NavBar + "Island");
+		Run(3);
+		Assert.Equal(MapManager.Instance.IslandViewCameraZ, CameraZ);
 	}
 }

@@ -29,14 +29,17 @@ public class PopupTests : GameTest
 	}
 
 	[Fact]
-	public void NewPlayerGetsTheGiftThenTheInboxOnce()
+	public void NewPlayerGetsTheWelcomeAndInstallGiftsThenTheInboxOnce()
 	{
+		PlayerPrefsX.SetBool("ShouldReceiveInstallFromWebReward", true);
 		Boot();
 		Assert.True(RunUntil(() => Count("GetFreeSpins") == 1, 5), "no free spins gift");
 		Click("UIRoot/PopupsRoot/GetFreeSpins/Canvas/Frame/Button");
-		Assert.True(RunUntil(() => Count("Inbox(Clone)") == 1, 5), "no inbox after the gift");
+		Assert.True(RunUntil(() => GameObject.Find("UIRoot/PopupsRoot/GetFreeSpins") != null && UserState.CurrentPlayer.gotFreeSpins, 5), "no install gift after the welcome gift");
+		Click("UIRoot/PopupsRoot/GetFreeSpins/Canvas/Frame/Button");
+		Assert.True(RunUntil(() => Count("Inbox(Clone)") == 1, 5), "no inbox after the gifts");
 		Assert.Equal(0, Count("GetFreeSpins"));
-		Assert.Equal(2, (int)ServerState()["spinPacks"]);
+		Assert.Equal(3, (int)ServerState()["spinPacks"]);
 		Assert.Equal(3, Find("UIRoot/PopupsRoot/Inbox(Clone)/Canvas/ScrollView/Content").transform.childCount);
 
 		GameManager.Instance.ShowNextPopup();
@@ -93,7 +96,7 @@ public class PopupTests : GameTest
 	}
 
 	[Fact]
-	public void CompleteIslandMovesThePlayerToTheNextIsland()
+	public void CompleteIslandMovesThePlayerToTheNextIslandThenShowsTheMapTutorial()
 	{
 		BootAndTakeGift(s => {
 			s["inboxMessages"] = new JsonArray();
@@ -107,6 +110,13 @@ public class PopupTests : GameTest
 		Assert.Equal(2, ServerState()["islands"].AsArray().Count);
 		Assert.Equal("Egypt", MapManager.Instance.HomeIsland.name);
 		Assert.False(MapManager.Instance.HomeIsland.GetComponent<IslandManager>().isLocked);
+
+		// The bars follow the server again, and the map tutorial that the move asked for starts.
+		Server.EditUser(UserState.CurrentPlayer.userID, s => s["goldBalance"] = 5400);
+		NetworkManager.Instance.PingServer(r => { });
+		Assert.True(RunUntil(() => UIManager.Instance.goldBar.AnimatedValue == 5400, 5), "gold bar frozen after the move");
+		Assert.True(RunUntil(() => Object.FindObjectOfType<OnboardingHelper>() != null, 5), "no map tutorial");
+		Assert.False(MapManager.Instance.shouldDisplayMapTutorial);
 	}
 
 	[Fact]

@@ -28,18 +28,25 @@ public class ShopTests : GameTest
 	}
 
 	[Fact]
-	public void ShopButtonAppearsAfterTheWaitSinceTheFirstIslandAndOpensTheShop()
+	public void ShopButtonAppearsAfterTheWaitSinceTheFirstIslandWithItsOfferBubbleOnceAndOpensTheShop()
 	{
 		Boot();
 		Run(2);
 		Assert.False(ShopButton.Instance.Visible);
+		int bubbleShownSent = 0;
+		Application.LogCallback countBubbleShown = (message, stackTrace, type) => { if (message.EndsWith("Sending request: set_special_offer_shown")) bubbleShownSent++; };
+		Application.logMessageReceived += countBubbleShown;
 
 		EditPlayer(s => {
 			s["firstIslandCompleteTime"] = Server.Now - GameConfig.Instance.timeBetweenFirstIslandCompleteAndShopButtonDisplay - 1;
 			s["tutorialState"]["shopButton"] = true;
 		});
 		Assert.True(RunUntil(() => ShopButton.Instance.Visible, 2));
+		// A reply during the button's pop-in leaves the waiting special-offer bubble to the pop-in.
+		NetworkManager.Instance.PingServer(r => { });
 		Run(1);
+		Application.logMessageReceived -= countBubbleShown;
+		Assert.Equal(1, bubbleShownSent);
 
 		Click("ShopButton(Clone)/Canvas/Button");
 		Assert.True(RunUntil(() => Shop.Instance.Visible, 2));
