@@ -116,7 +116,10 @@ class Game
 		{
 			if (!f.ContainsKey("userID") || !Users.TryGetValue(f["userID"], out u))
 				return (false, "user_not_found", new JsonObject());
-			if (f.GetValueOrDefault("userToken") != u.Token)
+			// The client's debug load (--load-user-id) sends this placeholder: initialize lets it in as that user.
+			if (endPoint == "initialize" && f.GetValueOrDefault("userToken") == "DEBUG_USER_TOKEN_PLACEHOLDER")
+				data["userToken"] = u.Token;
+			else if (f.GetValueOrDefault("userToken") != u.Token)
 				return (false, "session_invalid", new JsonObject());
 		}
 		Refill(u);
