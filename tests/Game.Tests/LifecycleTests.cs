@@ -164,19 +164,27 @@ public class LifecycleTests : GameTest
 	public void ConversionDataWithAnotherUsersLinkSwitchesToThatUser()
 	{
 		var (webId, webToken) = NewUser();
-		Boot();
-		string ownId = UserState.CurrentPlayer.userID;
+		Environment.SetEnvironmentVariable("APPSFLYER_CONVERSION_DATA", "{\"af_status\":\"Non-organic\",\"media_source\":\"web\",\"af_sub4\":\"" + webId + "\",\"af_sub5\":\"" + webToken + "\"}");
+		try
+		{
+			// The SDK's data arrive after the first initialize reply made this device a new user; sent then and by the next boot.
+			StartGame();
+			Assert.True(RunUntil(() => PlayerPrefs.HasKey("userID")), "no initialize reply");
+			string ownId = PlayerPrefs.GetString("userID");
+			Assert.NotEqual(webId, ownId);
+			Assert.True(RunUntil(() => Sent("initialize") == 2 && SceneManager.GetActiveScene().name == "planet" && GameManager.Instance != null, 30), "no reboot into planet");
+			Assert.Equal(2, Sent("set_referrer"));
 
-		// The conversion data arrive while the game runs (the SDK's own timing); the next boot sends them.
-		string data = "{\"af_status\":\"Non-organic\",\"media_source\":\"web\",\"af_sub4\":\"" + webId + "\",\"af_sub5\":\"" + webToken + "\"}";
-		typeof(AppsFlyerTracker).GetMethod("SetReferrer", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(AppsFlyerTracker.instance, new object[] { data });
-		AssertRebootsBackIn();
-		Assert.Equal(2, Sent("set_referrer"));
-
-		Assert.Equal(webId, PlayerPrefs.GetString("userID"));
-		Assert.Equal(webId, UserState.CurrentPlayer.userID);
-		Assert.Equal(ownId, PlayerPrefs.GetString("oldUserID"));
-		Assert.True(PlayerPrefsX.GetBool("ShouldReceiveInstallFromWebReward"));
+			Assert.Equal(webId, PlayerPrefs.GetString("userID"));
+			Assert.Equal(webToken, PlayerPrefs.GetString("userToken"));
+			Assert.Equal(webId, UserState.CurrentPlayer.userID);
+			Assert.Equal(ownId, PlayerPrefs.GetString("oldUserID"));
+			Assert.True(PlayerPrefsX.GetBool("ShouldReceiveInstallFromWebReward"));
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("APPSFLYER_CONVERSION_DATA", null);
+		}
 	}
 
 	[Fact]

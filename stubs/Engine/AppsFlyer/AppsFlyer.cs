@@ -4,11 +4,14 @@ using UnityEngine;
 
 /// <summary>
 /// Conversion data come from the APPSFLYER_CONVERSION_DATA environment variable (JSON), else
-/// {"af_status":"Organic"}; they are delivered on a later frame to the AppsFlyerTrackerCallbacks
-/// component of the GameObject named in loadConversionData.
+/// {"af_status":"Organic"}; they are delivered to the AppsFlyerTrackerCallbacks component of the
+/// GameObject named in loadConversionData after the SDK's own round trip (DeliveryDelay seconds of
+/// real time), as the real SDK answers after the game's first server reply.
 /// </summary>
 public static class AppsFlyer
 {
+	const float DeliveryDelay = 2f;
+
 	public static void setAppsFlyerKey(string key)
 	{
 		Debug.Log("[AppsFlyer] key " + key);
@@ -25,15 +28,12 @@ public static class AppsFlyer
 		if (string.IsNullOrEmpty(data)) {
 			data = "{\"af_status\":\"Organic\"}";
 		}
-		PlayerLoop.RunOnMainThread(() => {
-			GameObject target = GameObject.Find(callbackObject);
-			AppsFlyerTrackerCallbacks callbacks = target != null ? target.GetComponent<AppsFlyerTrackerCallbacks>() : null;
-			if (callbacks == null) {
-				Debug.LogWarning("[AppsFlyer] no AppsFlyerTrackerCallbacks on " + callbackObject);
-				return;
-			}
-			Debug.Log("[AppsFlyer] conversion data " + data);
-			callbacks.ConversionDataReceived(data);
-		});
+		GameObject target = GameObject.Find(callbackObject);
+		AppsFlyerTrackerCallbacks callbacks = target != null ? target.GetComponent<AppsFlyerTrackerCallbacks>() : null;
+		if (callbacks == null) {
+			Debug.LogWarning("[AppsFlyer] no AppsFlyerTrackerCallbacks on " + callbackObject);
+			return;
+		}
+		callbacks.DeliverLater(data, Time.realtimeSinceStartup + DeliveryDelay);
 	}
 }
