@@ -9,10 +9,13 @@ namespace Facebook.Unity
 	/// <summary>
 	/// Init succeeds on a later frame; login succeeds with the user named by the FB_USER
 	/// environment variable (default "player"): token "FBTOKEN-&lt;user&gt;", user id "fb-&lt;user&gt;".
+	/// As the SDK, it keeps the login on the device (PlayerPrefs) until LogOut; Init restores it.
 	/// Graph calls answer with no picture and no invitable friends.
 	/// </summary>
 	public static class FB
 	{
+		const string LoginKey = "FB.loggedInUser";
+
 		static FB()
 		{
 			PlayerLoop.Resetting += () => {
@@ -32,6 +35,10 @@ namespace Facebook.Unity
 			Debug.Log("[FB] Init");
 			PlayerLoop.RunOnMainThread(() => {
 				IsInitialized = true;
+				if (PlayerPrefs.HasKey(LoginKey)) {
+					string user = PlayerPrefs.GetString(LoginKey);
+					AccessToken.CurrentAccessToken = new AccessToken("FBTOKEN-" + user, "fb-" + user);
+				}
 				if (onInitComplete != null) {
 					onInitComplete();
 				}
@@ -58,6 +65,7 @@ namespace Facebook.Unity
 				else {
 					AccessToken token = new AccessToken("FBTOKEN-" + user, "fb-" + user);
 					AccessToken.CurrentAccessToken = token;
+					PlayerPrefs.SetString(LoginKey, user);
 					result.AccessToken = token;
 					result.RawResult = JsonSerializer.Serialize(new Dictionary<string, object> {
 						{ "access_token", token.TokenString },
@@ -76,6 +84,7 @@ namespace Facebook.Unity
 		{
 			Debug.Log("[FB] LogOut");
 			AccessToken.CurrentAccessToken = null;
+			PlayerPrefs.DeleteKey(LoginKey);
 		}
 
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
