@@ -65,7 +65,7 @@ class Game
 			["ping"] = (u, f, d) => null,
 			["set_user_name"] = SetUserName,
 			["coupons/consume"] = ConsumeCoupon,
-			["get_free_spins"] = (u, f, d) => OnceReward(u, d, "gotFreeSpins", new JsonObject { ["productType"] = "SpinsPack", ["amount"] = 1 }),
+			["get_free_spins"] = (u, f, d) => OnceReward(u, d, "gotFreeSpins", rules["welcomeGiftReward"].AsObject()),
 			["get_install_from_web_reward"] = (u, f, d) => OnceReward(u, d, "gotInstallFromWebReward", config["installFromWebReward"].AsObject()),
 			["use_spin_pack"] = UseSpinPack,
 			["purchased"] = Purchased,
