@@ -10,9 +10,21 @@ namespace DarkTonic.MasterAudio
 		/// <summary>Stand-in only: names of the sound groups asked for, in order.</summary>
 		public static readonly List<string> PlayedSounds = new List<string>();
 
+		static MasterAudio s_Instance;
+
 		static MasterAudio()
 		{
-			PlayerLoop.Resetting += () => { PlayedSounds.Clear(); PlaylistMasterVolume = 1f; };
+			PlayerLoop.Resetting += () => { PlayedSounds.Clear(); PlaylistMasterVolume = 1f; s_Instance = null; };
+		}
+
+		// As the library: the first MasterAudio stays, a later copy destroys its object.
+		void Awake()
+		{
+			if (s_Instance != null && s_Instance != this) {
+				Destroy(gameObject);
+				return;
+			}
+			s_Instance = this;
 		}
 
 		/// <summary>Volume of the music playlists, 0 to 1.</summary>
