@@ -65,7 +65,7 @@ class Game
 			["ping"] = (u, f, d) => null,
 			["set_user_name"] = SetUserName,
 			["coupons/consume"] = ConsumeCoupon,
-			["get_free_spins"] = (u, f, d) => OnceReward(u, d, "gotFreeSpins", new JsonObject { ["productType"] = "SpinsPack", ["amount"] = 1 }),
+			["get_free_spins"] = (u, f, d) => OnceReward(u, d, "gotFreeSpins", rules["welcomeGiftReward"].AsObject()),
 			["get_install_from_web_reward"] = (u, f, d) => OnceReward(u, d, "gotInstallFromWebReward", config["installFromWebReward"].AsObject()),
 			["use_spin_pack"] = UseSpinPack,
 			["purchased"] = Purchased,
@@ -116,7 +116,10 @@ class Game
 		{
 			if (!f.ContainsKey("userID") || !Users.TryGetValue(f["userID"], out u))
 				return (false, "user_not_found", new JsonObject());
-			if (f.GetValueOrDefault("userToken") != u.Token)
+			// The client's debug load (--load-user-id) sends this placeholder: initialize lets it in as that user.
+			if (endPoint == "initialize" && f.GetValueOrDefault("userToken") == "DEBUG_USER_TOKEN_PLACEHOLDER")
+				data["userToken"] = u.Token;
+			else if (f.GetValueOrDefault("userToken") != u.Token)
 				return (false, "session_invalid", new JsonObject());
 		}
 		Refill(u);
