@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -110,7 +109,6 @@ public class FriendsTests : GameTest
 		Assert.Equal("fb-player", UserState.CurrentPlayer.fbUserID);
 
 		FacebookConnect.Disconnect();
-		Assert.False(FB.IsLoggedIn);
 		ConnectFacebook();
 		Assert.Equal(packs + GameConfig.Instance.fbConnectReward.amount, UserState.CurrentPlayer.spinPacks);
 

@@ -101,7 +101,7 @@ public class LifecycleTests : GameTest
 	}
 
 	[Fact]
-	public void ResumeRebootsAfterFiveMinutesAwayOrWhenTheServerSaysSo()
+	public void ResumePingsAfterAShortAbsenceAndRebootsAfterFiveMinutesAway()
 	{
 		Boot();
 		var manager = GameManager.Instance;

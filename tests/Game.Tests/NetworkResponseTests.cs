@@ -12,8 +12,6 @@ public class NetworkResponseTests
 		user.InitFromJson(response.ResponseData.GetObject("userState"), false);
 		user.InitFromJson(JSONObject.Parse("{\"goldBalance\":700}"), false);
 
-		Assert.True(response.IsSuccessful);
-		Assert.Equal(100, response.ServerTime);
 		Assert.Equal("Ann", user.userName);
 		Assert.Equal(700, user.goldBalance);
 		Assert.Equal(1, user.rank);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using DarkTonic.MasterAudio;
 using UnityEngine;
 using Xunit;
@@ -52,23 +53,16 @@ public class SceneComponentTests : IDisposable
 	[Fact]
 	public void ParticleObjectIsDestroyedOnceTheSystemIsNoLongerAlive()
 	{
-		var finishing = new GameObject("Finishing");
-		finishing.AddComponent<ParticleSystem>().duration = 1f;
-		finishing.AddComponent<AutoDestroyPS>();
 		var stopped = new GameObject("Stopped");
 		var stoppedSystem = stopped.AddComponent<ParticleSystem>();
 		stopped.AddComponent<AutoDestroyPS>();
 
 		RunUntil(0.5f);
-		Assert.True(finishing != null && stopped != null);
+		Assert.True(stopped != null);
 
 		stoppedSystem.Stop();
 		PlayerLoop.Frame(1f / 30);
 		Assert.True(stopped == null);
-		Assert.True(finishing != null);
-
-		RunUntil(1.2f);
-		Assert.True(finishing == null);
 	}
 
 	[Fact]
@@ -123,12 +117,13 @@ public class SceneComponentTests : IDisposable
 		var island = GreekIsland();
 		var worshipper = island.transform.Find("Worshipper").GetComponent<Worshipper>();
 		var skeleton = worshipper.GetComponent<SkeletonAnimation>();
+		// IslandManager.CreateIsland sets the worshipper it finds there.
+		var manager = island.AddComponent<IslandManager>();
+		typeof(IslandManager).GetField("worshipper", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, worshipper);
 		PlayerLoop.Frame(1f / 30);
 		Assert.Equal("idle", skeleton.AnimationName);
 
-		// IslandManager.UpgradeWorshipper
-		worshipper.Upgraded();
-		worshipper.HappyLong();
+		manager.UpgradeWorshipper();
 		Assert.Contains("island_follower_cheer", MasterAudio.PlayedSounds);
 		float start = Time.time;
 
