@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Local notifications of the game. Each id has at most one scheduled notification: scheduling an
-/// id again replaces it. Scheduled lists what the device would show and when (UTC).
+/// id again replaces it. Scheduled lists which ids the device would show and when (UTC).
 /// </summary>
 public class PushNotifications : Singleton<PushNotifications>
 {
@@ -15,8 +15,6 @@ public class PushNotifications : Singleton<PushNotifications>
 	public class ScheduledNotification
 	{
 		public int id;
-		public string title;
-		public string body;
 		public DateTime fireTime;
 	}
 
@@ -35,8 +33,6 @@ public class PushNotifications : Singleton<PushNotifications>
 		CancelLocalNotification(id);
 		ScheduledNotification notification = new ScheduledNotification();
 		notification.id = id;
-		notification.title = title;
-		notification.body = body;
 		notification.fireTime = DateTime.UtcNow.AddSeconds(delaySeconds);
 		Scheduled.Add(notification);
 		Debug.Log(string.Format("Notification {0} scheduled in {1}s: {2} - {3}", id, delaySeconds, title, body));

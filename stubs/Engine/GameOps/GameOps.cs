@@ -52,11 +52,6 @@ public static class GameOps
 		Record(eventName, null);
 	}
 
-	public static void ReportEvent(string eventName, string data)
-	{
-		Record(eventName, data);
-	}
-
 	public static void ReportEvent(string eventName, Dictionary<string, object> data)
 	{
 		Record(eventName, data != null ? JsonSerializer.Serialize(data) : null);

@@ -163,11 +163,6 @@ namespace UnityEngine.Purchasing
 				PlayerLoop.RunOnMainThread(() => Purchase(listener, product));
 			}
 
-			public void InitiatePurchase(string productId)
-			{
-				InitiatePurchase(products.WithID(productId));
-			}
-
 			public void ConfirmPendingPurchase(Product product)
 			{
 				Confirm(product);

@@ -25,7 +25,6 @@ namespace UnityEngine.Purchasing
 	{
 		ProductCollection products { get; }
 		void InitiatePurchase(Product product);
-		void InitiatePurchase(string productId);
 		void ConfirmPendingPurchase(Product product);
 	}
 
@@ -75,11 +74,8 @@ namespace UnityEngine.Purchasing
 	{
 		readonly Dictionary<string, Product> byId = new Dictionary<string, Product>();
 
-		public Product[] all { get; private set; }
-
 		internal ProductCollection(List<Product> products)
 		{
-			all = products.ToArray();
 			foreach (Product p in products) {
 				byId[p.definition.id] = p;
 			}

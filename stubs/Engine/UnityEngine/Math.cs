@@ -267,11 +267,6 @@ namespace UnityEngine
 
 	public class RectOffset
 	{
-		public int left;
 		public int right;
-		public int top;
-		public int bottom;
-
-		public RectOffset() { }
 	}
 }

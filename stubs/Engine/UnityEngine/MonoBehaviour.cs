@@ -77,11 +77,6 @@ namespace UnityEngine
 			return found;
 		}
 
-		internal bool HasMessage(string message)
-		{
-			return FindMessage(GetType(), message) != null;
-		}
-
 		internal void Send(string message, params object[] args)
 		{
 			MethodInfo m = FindMessage(GetType(), message);

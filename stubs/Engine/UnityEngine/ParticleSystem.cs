@@ -46,10 +46,6 @@ namespace UnityEngine
 			get { return new EmissionModule(this); }
 		}
 
-		public bool isPlaying {
-			get { return IsAlive(); }
-		}
-
 		public void Play()
 		{
 			m_startTime = Time.time;

@@ -12,13 +12,11 @@ namespace UnityEngine
 		static string s_DataFolder = "./PlayerData";
 		static bool s_Loaded;
 		static Dictionary<string, int> s_Ints = new Dictionary<string, int>();
-		static Dictionary<string, float> s_Floats = new Dictionary<string, float>();
 		static Dictionary<string, string> s_Strings = new Dictionary<string, string>();
 
 		class Store
 		{
 			public Dictionary<string, int> ints { get; set; }
-			public Dictionary<string, float> floats { get; set; }
 			public Dictionary<string, string> strings { get; set; }
 		}
 
@@ -50,7 +48,6 @@ namespace UnityEngine
 				return;
 			s_Loaded = true;
 			s_Ints = new Dictionary<string, int>();
-			s_Floats = new Dictionary<string, float>();
 			s_Strings = new Dictionary<string, string>();
 			if (!File.Exists(FilePath))
 				return;
@@ -59,8 +56,6 @@ namespace UnityEngine
 				return;
 			if (store.ints != null)
 				s_Ints = store.ints;
-			if (store.floats != null)
-				s_Floats = store.floats;
 			if (store.strings != null)
 				s_Strings = store.strings;
 		}
@@ -68,14 +63,13 @@ namespace UnityEngine
 		static void Write()
 		{
 			Directory.CreateDirectory(s_DataFolder);
-			Store store = new Store { ints = s_Ints, floats = s_Floats, strings = s_Strings };
+			Store store = new Store { ints = s_Ints, strings = s_Strings };
 			File.WriteAllText(FilePath, JsonSerializer.Serialize(store, new JsonSerializerOptions { WriteIndented = true }));
 		}
 
 		static void Remove(string key)
 		{
 			s_Ints.Remove(key);
-			s_Floats.Remove(key);
 			s_Strings.Remove(key);
 		}
 
@@ -88,18 +82,6 @@ namespace UnityEngine
 				EnsureLoaded();
 				int v;
 				return s_Ints.TryGetValue(key, out v) ? v : defaultValue;
-			}
-		}
-
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-
-		public static float GetFloat(string key, float defaultValue)
-		{
-			lock (s_Lock)
-			{
-				EnsureLoaded();
-				float v;
-				return s_Floats.TryGetValue(key, out v) ? v : defaultValue;
 			}
 		}
 
@@ -126,17 +108,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void SetFloat(string key, float value)
-		{
-			lock (s_Lock)
-			{
-				EnsureLoaded();
-				Remove(key);
-				s_Floats[key] = value;
-				Write();
-			}
-		}
-
 		public static void SetString(string key, string value)
 		{
 			lock (s_Lock)
@@ -153,7 +124,7 @@ namespace UnityEngine
 			lock (s_Lock)
 			{
 				EnsureLoaded();
-				return s_Ints.ContainsKey(key) || s_Floats.ContainsKey(key) || s_Strings.ContainsKey(key);
+				return s_Ints.ContainsKey(key) || s_Strings.ContainsKey(key);
 			}
 		}
 
@@ -173,7 +144,6 @@ namespace UnityEngine
 			{
 				EnsureLoaded();
 				s_Ints.Clear();
-				s_Floats.Clear();
 				s_Strings.Clear();
 				Write();
 			}

@@ -86,11 +86,6 @@ namespace UnityEngine
 			return m_Children[index];
 		}
 
-		public int GetSiblingIndex()
-		{
-			return m_Parent != null ? m_Parent.m_Children.IndexOfRef(this) : World.RootIndex(m_GameObject);
-		}
-
 		public void SetSiblingIndex(int index)
 		{
 			List<Transform> siblings = m_Parent != null ? m_Parent.m_Children : null;

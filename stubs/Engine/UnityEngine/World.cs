@@ -23,11 +23,6 @@ namespace UnityEngine
 			s_Roots.RemoveRef(go);
 		}
 
-		internal static int RootIndex(GameObject go)
-		{
-			return s_Roots.IndexOfRef(go);
-		}
-
 		internal static void SetRootIndex(GameObject go, int index)
 		{
 			if (!s_Roots.RemoveRef(go))

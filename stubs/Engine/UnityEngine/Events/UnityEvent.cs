@@ -15,8 +15,6 @@ namespace UnityEngine.Events
 
 		public void RemoveListener(UnityAction call) { m_listeners.Remove(call); }
 
-		public void RemoveAllListeners() { m_listeners.Clear(); }
-
 		public void Invoke()
 		{
 			// A copy, so listeners may add or remove listeners while being called.
@@ -31,10 +29,6 @@ namespace UnityEngine.Events
 		private readonly List<UnityAction<T0>> m_listeners = new List<UnityAction<T0>>();
 
 		public void AddListener(UnityAction<T0> call) { m_listeners.Add(call); }
-
-		public void RemoveListener(UnityAction<T0> call) { m_listeners.Remove(call); }
-
-		public void RemoveAllListeners() { m_listeners.Clear(); }
 
 		public void Invoke(T0 arg0)
 		{

@@ -10,7 +10,6 @@ namespace UnityEngine.UI
 
 		public RectOffset padding {
 			get { return m_Padding; }
-			set { m_Padding = value; }
 		}
 	}
 
