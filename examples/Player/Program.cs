@@ -114,6 +114,22 @@ public static class Player
 				if (parts.Length > 1 && parts[1] == "escape")
 					Input.PressKey(KeyCode.Escape);
 				break;
+			case "drag":
+				var touch = UnityEngine.Object.FindObjectOfType<TouchController>();
+				if (touch == null || parts.Length < 2)
+					Console.WriteLine("[Player] nothing to drag");
+				else
+				{
+					// A finger down, moved dx pixels along x a frame later, lifted the frame after.
+					float from = Camera.main.transform.position.x;
+					touch.StandInPress();
+					PlayerLoop.Frame(1f / 30);
+					touch.StandInDrag(new Vector2(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture), 0f));
+					PlayerLoop.Frame(1f / 30);
+					touch.StandInRelease();
+					Console.WriteLine("[Player] Main Camera x " + from + " -> " + Camera.main.transform.position.x);
+				}
+				break;
 			case "pause":
 				paused = true;
 				PlayerLoop.ApplicationPause(true);
@@ -143,7 +159,7 @@ public static class Player
 			case "quit":
 				return false;
 			default:
-				Console.WriteLine("[Player] commands: click, type, key escape, pause, resume, wait, tree, add, open, quit");
+				Console.WriteLine("[Player] commands: click, type, key escape, drag, pause, resume, wait, tree, add, open, quit");
 				break;
 		}
 		return true;
