@@ -207,7 +207,7 @@ public class Shop : UnityEngine.MonoBehaviour {
         m_lastInitSpinsTime = GameState.Instance.EstimatedServerTime;
         int itemIndex = 0;
         foreach (StoreItemConfig config in GameConfig.Instance.storeItems.Values) {
-            // Only consumable products are shown as spin packs; every ready one sets the flag, so
+            // Only spin-pack products are shown here; every ready one sets the flag, so
             // a later retry never adds duplicates.
             if (config.productType == ProductType.SpinsPack) {
                 IAPStoreItem storeItem = new IAPStoreItem(config);
