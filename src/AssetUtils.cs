@@ -66,6 +66,10 @@ public class AssetUtils
     public static GameObject GetGameObject(string bundleName, string objectName)
     {
         GameObject asset = AssetUtils.GetAsset<GameObject>(bundleName, (objectName.EndsWith(".prefab") ? objectName : (objectName + ".prefab")));
+        if (asset == null)
+        {
+            return null;
+        }
         GameObject original = UnityEngine.Object.Instantiate<GameObject>(asset);
         return original;
     }

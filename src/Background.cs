@@ -42,6 +42,8 @@ public class Background : MonoBehaviour
         foreach (string key in backgrounds.Keys)
         {
             SpriteRenderer currSprite = backgrounds[key].GetComponent<SpriteRenderer>();
+            // A fade still running from an earlier switch would undo this one.
+            currSprite.DOKill();
             if (key == name)
             {
                 currSprite.gameObject.SetActive(true);

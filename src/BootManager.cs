@@ -187,7 +187,7 @@ public class BootManager : MonoBehaviour {
 		Singleton<ErrorHandler>.Instance.Init();
 		Singleton<ErrorHandler>.Instance.Reset();
 
-		tips.text = Localize.Get("boot_tip_" + Mathf.RoundToInt(Random.Range(0, tipsAmount-1)));
+		tips.text = Localize.Get("boot_tip_" + Mathf.RoundToInt(Random.Range(0, tipsAmount)));
 
 		if (!PlayerPrefs.HasKey("deviceID")) {
 			try {
@@ -245,12 +245,14 @@ public class BootManager : MonoBehaviour {
 		}
 		else {
             GameOps.Init("tiny_islands", ClientVersion, "{}", "{}");
+			GameOps.onConfigLoad -= OnGameConfigLoaded;
 			GameOps.onConfigLoad += OnGameConfigLoaded;
 		}
 	}
 
 	void OnGameConfigLoaded(Boomlagoon.JSON.JSONObject config)	{
 		Debug.Log(Time.time + " BootManager::OnGameConfigLoaded");
+		GameOps.onConfigLoad -= OnGameConfigLoaded;
 
 		if (bootState == BootState.GameOpsConnecting) {
 			if (GameOps.Status == GameOps.GameOpsStatus.INITIALIZED){
@@ -354,7 +356,7 @@ public class BootManager : MonoBehaviour {
 
 			var path = string.Format("games.telnotix.com/greedygods/bundles/{0}/", GameConfig.Instance.assetBundlesVersionName);
 			
-			path = "http://" + path;
+			path = "https://" + path;
 
 	        AssetBundleManager.SetSourceAssetBundleURL(path);
 	        AssetBundleManager.Initialize();

@@ -179,6 +179,7 @@ public class MapManager : MonoBehaviour {
 
 		// Only the first visit starts at the left end and then pans to the home island. The 1.6s
 		// delay starts the pan just after the 1.5s cloud cover ends.
+		float scrollDelay = 2.6f;
 		if (isMapShown)
 		{
 			scrollRect.content.transform.localPosition = new Vector3(-HomeIsland.transform.localPosition.x * 100,
@@ -189,6 +190,7 @@ public class MapManager : MonoBehaviour {
 		{
 			scrollRect.content.transform.localPosition = new Vector3(0, scrollRect.content.transform.localPosition.y, scrollRect.content.transform.localPosition.z);
 			scrollRect.content.DOLocalMoveX(-HomeIsland.transform.localPosition.x * 100, 2, false).SetDelay(1.6f).SetEase(Ease.InOutQuint);
+			scrollDelay = 3.6f;
 
 			isMapShown = true;
 		}
@@ -197,9 +199,9 @@ public class MapManager : MonoBehaviour {
 			HomeIslandIndicator.DoFadeIn(0.7f);
 		});
 
-		// Scrolling stays off until the intro timing has passed, so a drag cannot fight the first
-		// pan.
-		Utils.DelayedCall(transform, 2.6f, delegate()
+		// Scrolling stays off until the intro timing has passed, and on the first visit until the
+		// pan has ended, so a drag cannot fight it.
+		Utils.DelayedCall(transform, scrollDelay, delegate()
 		{
 			SetScroll(true);
 		});

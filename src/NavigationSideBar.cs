@@ -117,8 +117,8 @@ public class NavigationSideBar : MonoBehaviour {
     public void Hide(bool animate) {
         if (visible) {
             visible = false;
+            transform.DOKill();
             if (animate) {
-                // The animated hide does not kill a running show tween first.
                 transform.DOMoveX(hidePositionX, 0.5f).SetEase(Ease.OutCubic);
             }
             else {

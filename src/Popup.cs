@@ -52,9 +52,10 @@ public class Popup : MonoBehaviour
 
     public void Close()
     {
-        // IsDestroyed makes repeated Close calls after destruction do nothing.
+        // IsDestroyed, set by the first Close, makes repeated Close calls do nothing.
         if (IsDestroyed)
             return;
+        IsDestroyed = true;
 
         if (UIManager.Instance != null)
             UIManager.Instance.PopPopupUI(gameObject);

@@ -117,7 +117,8 @@ public class ProgressBar : MonoBehaviour
     }
 
     /// <summary>
-    /// Setting Value jumps at once: the displayed, target, animated and pending values all match.
+    /// Setting Value jumps at once, stopping the tweens of AnimatedValue: the displayed, target,
+    /// animated and pending values all match.
     /// </summary>
     public int Value
     {
@@ -127,6 +128,7 @@ public class ProgressBar : MonoBehaviour
         }
         set
         {
+            this.DOKill();
             this.value = value;
             targetValue = value;
             animatedValue = value;
@@ -158,11 +160,11 @@ public class ProgressBar : MonoBehaviour
                 }
 
                 // The text value tweens as an integer, the bars as floats, over the same duration.
-                DOTween.To(() => this.value, x => this.value = x, value, animationDuration).SetEase(Ease.OutCirc);
-                DOTween.To(() => animatedValue, x => animatedValue = x, value, animationDuration).SetEase(Ease.OutCirc);
+                DOTween.To(() => this.value, x => this.value = x, value, animationDuration).SetEase(Ease.OutCirc).SetTarget(this);
+                DOTween.To(() => animatedValue, x => animatedValue = x, value, animationDuration).SetEase(Ease.OutCirc).SetTarget(this);
                 // The pending fill starts only after the main tween plus the delay, so it trails
                 // the front bar.
-                DOTween.To(() => pendingAnimatedValue, x => pendingAnimatedValue = x, value, pendingAnimationDuration).SetEase(Ease.OutCirc).SetDelay(animationDuration + pendingAnimationDelay);
+                DOTween.To(() => pendingAnimatedValue, x => pendingAnimatedValue = x, value, pendingAnimationDuration).SetEase(Ease.OutCirc).SetDelay(animationDuration + pendingAnimationDelay).SetTarget(this);
                 UpdateProgress();
             }
         }

@@ -110,6 +110,7 @@ internal class TutorialManager : Singleton<TutorialManager>
         // GetBoolean is used without a ContainsKey check, unlike IsTutorialStepCompleted.
         if (UserState.CurrentPlayer.tutorialState.GetBoolean(tutorialStepMap[step]))
         {
+            callback?.Invoke();
             return;
         }
 

@@ -472,10 +472,10 @@ public class UIManager : MonoBehaviour {
     }
 
     public void OpenFacebookPage() {
-        float time = Time.timeSinceLevelLoad;
+        float time = Time.realtimeSinceStartup;
         Application.OpenURL("fb://page/FACEBOOK_PAGE_ID");
         // The app link counts as opened only when more than a second passes across the call.
-        if (Time.timeSinceLevelLoad - time <= 1f) {     // if didn't work, open a browser
+        if (Time.realtimeSinceStartup - time <= 1f) {     // if didn't work, open a browser
             Application.OpenURL("https://www.facebook.com/FACEBOOK_PAGE_NAME/");
         }
     }

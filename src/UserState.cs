@@ -310,11 +310,11 @@ public class UserState
                 GameManager.Instance.roulette.InitSpecialOffer();
             }
         }
+        int maxResourceCollectionTime = -1;
         if (json.ContainsKey("islands"))
         {
             JSONArray values = json.GetArray("islands");
             islandHistory = new List<IslandState>();
-            int maxResourceCollectionTime = -1;
             foreach(JSONValue item in values)
             {
                 JSONObject islandStateJSON = item.Obj;
@@ -334,8 +334,13 @@ public class UserState
         }
         if (isMe && GameConfig.Instance.isInitialized)
         {
-            // Cancelled on every update of the own profile, whether or not "islands" was sent.
+            // Cancelled on every update of the own profile, whether or not "islands" was sent, and
+            // scheduled again for the latest refill still to come.
             Singleton<PushNotifications>.Instance.CancelLocalNotification(PushNotifications.RESOURCE_IS_READY);
+            if (maxResourceCollectionTime > GameState.Instance.EstimatedServerTime)
+            {
+                Singleton<PushNotifications>.Instance.ScheduleNotification(PushNotifications.RESOURCE_IS_READY, "Resources ready", "Your island's resources are ready to collect!", maxResourceCollectionTime - GameState.Instance.EstimatedServerTime);
+            }
         }
         if (json.ContainsKey("fbFriendIds"))
         {

@@ -9,7 +9,12 @@ public class BootTests : GameTest
 	[Fact]
 	public void BootReachesPlanetWithThePlayersStateLoaded()
 	{
+		string bundlesSource = null;
+		Application.LogCallback onLog = (condition, stackTrace, type) => { if (condition.StartsWith("[AssetBundles] source ")) bundlesSource = condition; };
+		Application.logMessageReceived += onLog;
 		Boot();
+		Application.logMessageReceived -= onLog;
+		Assert.StartsWith("[AssetBundles] source https://", bundlesSource);
 
 		string id = PlayerPrefs.GetString("userID");
 		Assert.False(string.IsNullOrEmpty(id));

@@ -69,6 +69,16 @@ public class NavigationTests : GameTest
 		Run(2);
 		Assert.Equal(ScreenType.Wheel, game.currentScreen);
 		Assert.False(MapManager.Instance.gameObject.activeSelf);
+
+		// Hidden again while still sliding in, the bar ends off screen.
+		var bar = UIManager.Instance.navigationBar;
+		bar.Hide(false);
+		float hiddenX = bar.transform.position.x;
+		bar.Show();
+		Run(0.1f);
+		bar.Hide(true);
+		Run(1.5f);
+		Assert.Equal(hiddenX, bar.transform.position.x, 3);
 	}
 
 	[Fact]

@@ -89,6 +89,46 @@ public class SceneComponentTests : IDisposable
 	}
 
 	[Fact]
+	public void BackgroundSwitchedBackMidFadeStaysShown()
+	{
+		var root = new GameObject("Backgrounds");
+		foreach (var name in new[] { "Default", "Night" })
+		{
+			var child = new GameObject(name);
+			child.AddComponent<SpriteRenderer>();
+			child.transform.SetParent(root.transform);
+		}
+		root.AddComponent<Background>();
+		var shown = root.transform.Find("Default").GetComponent<SpriteRenderer>();
+
+		Background.Switch("Night", 1f);
+		RunUntil(0.5f);
+		Background.Switch("Default", 1f);
+		RunUntil(2f);
+
+		Assert.True(shown.gameObject.activeSelf);
+		Assert.Equal(Color.white, shown.color);
+		Assert.False(root.transform.Find("Night").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ProgressBarSetMidAnimationJumpsToTheSetValue()
+	{
+		var bar = new GameObject("Bar").AddComponent<ProgressBar>();
+		bar.MaxValue = 100;
+		bar.animationDuration = 1f;
+		bar.pendingAnimationDuration = 1f;
+		bar.AnimatedValue = 80;
+		RunUntil(0.3f);
+
+		bar.Value = 10;
+		RunUntil(3f);
+
+		Assert.Equal(10, bar.value);
+		Assert.Equal(10f, bar.animatedValue);
+	}
+
+	[Fact]
 	public void MapCameraSpringsBackToTheSoftLimitPastIt()
 	{
 		var camera = new GameObject("Main Camera").AddComponent<Camera>();

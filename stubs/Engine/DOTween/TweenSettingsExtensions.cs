@@ -25,6 +25,13 @@ namespace DG.Tweening
 			return t;
 		}
 
+		/// <summary>The target that DOKill on it and IsTweening find the tween by.</summary>
+		public static T SetTarget<T>(this T t, object target) where T : Tween
+		{
+			t.target = target;
+			return t;
+		}
+
 		/// <summary>`loops` -1: forever.</summary>
 		public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
 		{
