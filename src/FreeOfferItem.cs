@@ -206,7 +206,7 @@ public class FreeOfferItem : MonoBehaviour {
 
 
            // Keeps the app from rebooting when it resumes after the ad takes focus; switched back
-           // on once the reward request is sent.
+           // on once the reward request is sent, or the ad is skipped or fails.
            AppStateManager.Instance.rebootOnResume = false;
 
 
@@ -372,6 +372,8 @@ public class FreeOfferItem : MonoBehaviour {
                          adState.Equals("failed"))
 
                {
+
+                   AppStateManager.Instance.rebootOnResume = true;
 
                    this.OnAnimationEnd();
 

@@ -390,4 +390,18 @@ public class IAPStoreItemBehaviour : MonoBehaviour {
 
    }
 
+
+
+   private void OnDestroy()
+
+   {
+
+       // A purchase that ends after the item is gone is not handled by it.
+
+       Purchaser.Instance.PurchaseCompleteWithResponse -= this.OnPurchaseComplete;
+
+       Purchaser.Instance.PurchaseFailed -= this.OnPurchaseFailed;
+
+   }
+
 }

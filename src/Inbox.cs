@@ -122,8 +122,12 @@ public class Inbox : MonoBehaviour {
 			string fbUserId = message.GetString("fbUserID");
 			if (!string.IsNullOrEmpty(fbUserId)) {
 				// Downloads may finish in any order; each callback still counts, even when the
-				// texture is null or the popup is gone, so the total can reach messages.Count.
+				// texture is null or the popup is gone, so the total can reach messages.Count. A
+				// callback for an item that a later Init has replaced is dropped.
 				FacebookTextureCache.Instance.GetPicture(true, fbUserId, (Texture2D texture) => {
+					if (!m_items.Contains(item)) {
+						return;
+					}
 					// The Image may already be destroyed when the download returns.
 					if (texture != null && !destroyed) {
 						playerIcon.sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
@@ -159,6 +163,7 @@ public class Inbox : MonoBehaviour {
 	}
 
 	void Close() {
+		m_closeButton.interactable = false;
 		// Cleared at once so the same notices are not offered again while the hide animation runs.
 		UserState.CurrentPlayer.inboxMessages.Clear();
 

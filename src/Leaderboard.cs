@@ -230,12 +230,13 @@ public class Leaderboard : MonoBehaviour
                             m_globalItems.Add(podiumFriend.gameObject);
                         }
 
-                        var userNameArray = us.userName.Split(' ');
+                        var userNameArray = us.userName.Trim().Split(' ');
+                        var lastName = userNameArray[userNameArray.Length - 1];
 
                         // Shows the first name plus the initial of the last word, e.g. "Ana Maria
-                        // Cruz" becomes "Ana C". An empty name or one ending in a space has no
-                        // character at [0] and throws.
-                        podiumFriend.transform.Find("PlayerName").GetComponent<Text>().text = string.Format("{0} {1}", userNameArray[0], userNameArray[userNameArray.Length - 1][0]);
+                        // Cruz" becomes "Ana C". Spaces around the name are dropped, and an empty
+                        // name shows no initial.
+                        podiumFriend.transform.Find("PlayerName").GetComponent<Text>().text = string.Format("{0} {1}", userNameArray[0], lastName.Length > 0 ? lastName.Substring(0, 1) : "");
                         // The podium shares the row's downloaded picture. The handler has to be
                         // attached before friend.Init, which starts the picture request.
                         friend.OnPlayerImageReceived += () =>
@@ -370,8 +371,8 @@ public class Leaderboard : MonoBehaviour
     }
 
     /// <summary>
-    /// The animated path blocks UI input for the transition. The block is lifted only on Wheel,
-    /// Island or Map screens. On any other screen nothing here re-enables it.
+    /// The animated path blocks UI input for the transition. The block is lifted after the wheel
+    /// or the map has come back, and at once on any other screen.
     /// </summary>
     public void Hide(bool animate)
     {
@@ -413,6 +414,10 @@ public class Leaderboard : MonoBehaviour
                     {
                         UIManager.Instance.EnableUIInteractions(UIInteractionDisableKey.Transition);
                     });
+                }
+                else
+                {
+                    UIManager.Instance.EnableUIInteractions(UIInteractionDisableKey.Transition);
                 }
             }
             else

@@ -49,6 +49,16 @@ public class LeaderboardFriend : MonoBehaviour
         m_button.onClick.AddListener(AcceptAndSendGift);
     }
 
+    private void OnDestroy()
+    {
+        // The disabled state's material goes with the row.
+        var grayScale = m_buttonImg.GetComponent<GrayScale>();
+        if (grayScale != null)
+        {
+            Destroy(grayScale.ForceMaterial);
+        }
+    }
+
     public void Init(UserState userState, int giftSentTime, bool isGiftSentPending, bool isGiftReceivePending, bool showGiftButton, Color bgColor, int rankingPosition, Dictionary<string, Sprite> spriteAtlas)
     {
         m_spriteAtlas = spriteAtlas;
@@ -132,7 +142,9 @@ public class LeaderboardFriend : MonoBehaviour
             m_buttonImg.sprite = m_spriteAtlas["pinkple btn"];
             if (grayScale != null)
             {
+                Destroy(grayScale.ForceMaterial);
                 Destroy(grayScale);
+                grayScale = null;
             }
             m_button.interactable = true;
         }
@@ -142,7 +154,9 @@ public class LeaderboardFriend : MonoBehaviour
             m_buttonImg.sprite = m_spriteAtlas["blue btn"];
             if (grayScale != null)
             {
+                Destroy(grayScale.ForceMaterial);
                 Destroy(grayScale);
+                grayScale = null;
             }
             m_button.interactable = true;
         }
@@ -152,7 +166,9 @@ public class LeaderboardFriend : MonoBehaviour
             m_buttonImg.sprite = m_spriteAtlas["pinkple btn"];
             if (grayScale != null)
             {
+                Destroy(grayScale.ForceMaterial);
                 Destroy(grayScale);
+                grayScale = null;
             }
             m_button.interactable = true;
         }
@@ -181,6 +197,7 @@ public class LeaderboardFriend : MonoBehaviour
         // The button is disabled immediately so double taps cannot send twice. The network
         // callback re-evaluates the state.
         m_button.interactable = false;
+        bool isGiftReceivePending = m_isGiftReceivePending;
 
         if (m_isGiftReceivePending)
         {
@@ -199,9 +216,16 @@ public class LeaderboardFriend : MonoBehaviour
 
         Singleton<NetworkManager>.Instance.AcceptAndSendGift(m_userState.userID, (NetworkResponse response) =>
         {
-            // The local server-time estimate becomes the send time, which starts the cooldown. The
-            // response content is not checked.
-            m_giftSentTime = GameState.Instance.EstimatedServerTime;
+            // On success the local server-time estimate becomes the send time, which starts the
+            // cooldown; on failure a gift still to accept is pending again.
+            if (response.IsSuccessful)
+            {
+                m_giftSentTime = GameState.Instance.EstimatedServerTime;
+            }
+            else
+            {
+                m_isGiftReceivePending = isGiftReceivePending;
+            }
             SetButtonState();
         });
     }

@@ -120,8 +120,8 @@ public class NewFriends : Popup
             bool isFriend = UserState.CurrentPlayer.fbFriendIds.Contains(fbUserID);
             Singleton<FacebookTextureCache>.Instance.GetPicture(isFriend, fbUserID, texture =>
             {
-                // A missing texture or a destroyed popup still counts as ready, so one failed
-                // picture cannot block opening.
+                // A missing texture still counts as ready, so one failed picture cannot block
+                // opening; a destroyed popup is not opened.
                 if (texture != null && !IsDestroyed)
                 {
                     Rect rect = new Rect(0, 0, texture.width, texture.height);
@@ -139,7 +139,7 @@ public class NewFriends : Popup
 
                 readyImagesCount++;
 
-                if (readyImagesCount == newFriendsAmount)
+                if (readyImagesCount == newFriendsAmount && !IsDestroyed)
                     Open();
             });
         }
@@ -162,6 +162,10 @@ public class NewFriends : Popup
             GameManager.Instance.ShowNextPopup();
 
             Close();
+
+            // A refused request has no prize to play.
+            if (!response.IsSuccessful)
+                return;
 
             int amount = response.ResponseData.GetInt("productAmount");
             // Enum.Parse throws if the server sends a product type that PrizeType lacks.

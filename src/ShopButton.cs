@@ -69,7 +69,7 @@ public class ShopButton : MonoBehaviour {
     }
 
     public void Show () {
-        // Repeated calls do nothing. Visible is set before any animation runs.
+        // Repeated calls do nothing once Visible. Visible is set before any animation runs.
         if (Visible) return;
 
         Visible = true;
@@ -83,6 +83,8 @@ public class ShopButton : MonoBehaviour {
 
         if (startTutorialOnShow) {
             startTutorialOnShow = false;
+            // The tutorial step's end shows the button, so it is not Visible until then.
+            Visible = false;
             StartTutorial();
         } else {
             transform.DOScale(1f, 0.7f).SetEase(Ease.OutElastic, 0.5f, 0.5f).OnComplete(() => {
@@ -105,9 +107,9 @@ public class ShopButton : MonoBehaviour {
 
         transform.DOScale(0f, 0.3f).SetEase(Ease.InSine);
         // The 0.4 s delay outlasts the 0.3 s shrink, so the object is deactivated only after it
-        // reaches zero.
+        // reaches zero, unless Show has come in between.
         DOVirtual.DelayedCall(0.4f, () => {
-            gameObject.SetActive(false);
+            if (!Visible) gameObject.SetActive(false);
         }, false);
     }
 

@@ -118,6 +118,13 @@ public class SpecialOfferItem : MonoBehaviour
 		m_buyButton.onClick.AddListener(OnClick);
 	}
 
+	private void OnDestroy()
+	{
+		// A purchase that ends after the card is gone is not handled by it.
+		Purchaser.Instance.PurchaseCompleteWithResponse -= OnPurchaseComplete;
+		Purchaser.Instance.PurchaseFailed -= OnPurchaseFailed;
+	}
+
 	/// <summary>
 	/// The button stays disabled and Update stops refreshing state until a purchase callback clears
 	/// the buying flag.
@@ -237,12 +244,12 @@ public class SpecialOfferItem : MonoBehaviour
     }
 
     /// <summary>
-    /// A changed offer id reloads the whole card; otherwise availability is only refreshed while no
-    /// purchase is in flight.
+    /// A changed offer id reloads the whole card; otherwise, and with no id at all, availability is
+    /// only refreshed while no purchase is in flight.
     /// </summary>
     private void Update()
     {
-        if (UserState.CurrentPlayer.specialOffer.GetString("id") != m_specialOfferItem.ProductID)
+        if (UserState.CurrentPlayer.specialOffer.ContainsKey("id") && UserState.CurrentPlayer.specialOffer.GetString("id") != m_specialOfferItem.ProductID)
         {
             ReloadSpecialOfferItem();
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -145,5 +146,79 @@ public class FriendsTests : GameTest
 		// The week-old one was asked for again, and the sign-in stand-in has no picture to give.
 		Run(0.5f);
 		Assert.Null(Row("Athena Owl").Find("PlayerIcon").GetComponent<RawImage>().texture);
+	}
+
+	[Fact]
+	public void RowButtonOnAgainAfterTheCooldownShowsItsActiveText()
+	{
+		Boot();
+		ConnectFacebook();
+		OpenLeaderboard();
+		Transform athena = Row("Athena Owl");
+		Button button = athena.Find("Button").GetComponent<Button>();
+		button.onClick.Invoke();
+		Assert.True(RunUntil(() => button.transform.Find("UnactiveText").gameObject.activeSelf));
+
+		// The row is refreshed after the cooldown: its button is on, with the send text.
+		Server.TimeOffset = GameConfig.Instance.friendSpinsGiftCooldown + 60;
+		bool answered = false;
+		NetworkManager.Instance.PingServer(r => answered = true);
+		Assert.True(RunUntil(() => answered));
+		athena.GetComponent<LeaderboardFriend>().SetButtonState();
+		Assert.True(button.interactable);
+		Assert.True(button.transform.Find("ActiveText").gameObject.activeSelf);
+		Assert.False(button.transform.Find("UnactiveText").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void PodiumShowsATopPlayerWhoseNameEndsInASpace()
+	{
+		Boot();
+		Server.EditUser(UserState.CurrentPlayer.userID, s => { s["userName"] = "Hera "; s["gloryPoints"] = 1000; });
+		OpenLeaderboard();
+		Assert.True(RunUntil(() => Podium().Length == 3, 2));
+		Assert.Equal(new[] { "Hera H", "Zeus T", "Anubis S" }, Podium());
+	}
+
+	/// <summary>Boots a player with no popups waiting and connects Facebook, which brings three new friends.</summary>
+	void BootWithNewFriends()
+	{
+		var (id, token) = NewUser();
+		Server.EditUser(id, s => { s["gotFreeSpins"] = true; s["inboxMessages"] = new System.Text.Json.Nodes.JsonArray(); s["loginDialogShown"] = true; });
+		BootAs(id, token);
+		Run(1);
+		ConnectFacebook();
+		Assert.Equal(3, UserState.CurrentPlayer.newFbFriends.Length);
+	}
+
+	[Fact]
+	public void NewFriendsPopupClosedBeforeThePicturesArriveLeavesNoOverlay()
+	{
+		BootWithNewFriends();
+		Assert.Null(GameObject.Find("UIRoot/OverlayUI(Clone)"));
+
+		// Opened and closed within one frame; the pictures answer on the next.
+		DOVirtual.DelayedCall(0f, () => {
+			UIManager.Instance.InitNewFriendsPopup();
+			UIManager.Instance.ShowNewFriendsPopup();
+			UnityEngine.Object.FindObjectOfType<NewFriends>().Close();
+		});
+		Run(4);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<NewFriends>());
+		Assert.Null(GameObject.Find("UIRoot/OverlayUI(Clone)"));
+	}
+
+	[Fact]
+	public void NewFriendsRefusedByTheServerCloseWithoutAnError()
+	{
+		BootWithNewFriends();
+		// Taken meanwhile on another device.
+		Server.EditUser(UserState.CurrentPlayer.userID, s => s["newFbFriends"] = new System.Text.Json.Nodes.JsonArray());
+		UIManager.Instance.InitNewFriendsPopup();
+		UIManager.Instance.ShowNewFriendsPopup();
+		Run(3.5f);
+		Click("UIRoot/PopupsRoot/NewFriends/Canvas/Frame/Button");
+		Run(2);
+		Assert.Null(GameObject.Find("UIRoot/PopupsRoot/Message(Clone)"));
 	}
 }

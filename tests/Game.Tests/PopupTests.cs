@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
+using Boomlagoon.JSON;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -142,5 +144,51 @@ public class PopupTests : GameTest
 		Click("UIRoot/OnboardingHelper(Clone)/Canvas/Button");
 		Assert.True(RunUntil(() => Find("UIRoot/NavigationSideBar(Clone)/Canvas/NavButton_Wheel").GetComponent<Button>().interactable, 3), "wheel button not revealed");
 		Assert.True((bool)ServerState()["tutorialState"]["shopHighlighted"]);
+	}
+
+	const string InboxContent = "UIRoot/PopupsRoot/Inbox(Clone)/Canvas/ScrollView/Content";
+
+	static int ShownInboxItems() => Find(InboxContent).transform.Cast<Transform>().Count(t => t.gameObject.activeSelf);
+
+	/// <summary>Boots a new player and takes the welcome gift, after which the inbox comes with its three notices.</summary>
+	void BootToInbox()
+	{
+		Boot();
+		Assert.True(RunUntil(() => Count("GetFreeSpins") == 1, 5), "no free spins gift");
+		Click("UIRoot/PopupsRoot/GetFreeSpins/Canvas/Frame/Button");
+		Assert.True(RunUntil(() => GameObject.Find(InboxContent) != null && ShownInboxItems() == 3, 5), "no inbox after the gift");
+	}
+
+	[Fact]
+	public void InboxBuiltAgainWhileAPictureLoadsShowsItsNewItems()
+	{
+		BootToInbox();
+		var inbox = Find("UIRoot/PopupsRoot/Inbox(Clone)").GetComponent<Inbox>();
+		List<JSONObject> messages = UserState.CurrentPlayer.inboxMessages;
+		Texture2DLoadSave.Save(new Texture2D(150, 120), "fb-zeus");
+
+		// Thor's picture is still on its way when a second notice arrives; Zeus's is on the device.
+		inbox.Init(new List<JSONObject> { messages[1] });
+		inbox.Init(new List<JSONObject> { messages[0], messages[1] });
+		Assert.True(RunUntil(() => ShownInboxItems() == 2, 2), "items never shown");
+	}
+
+	[Fact]
+	public void InboxClosedWithTwoQuickTapsIsDismissedOnce()
+	{
+		BootToInbox();
+		int markReadSent = 0;
+		Application.LogCallback countMarkRead = (message, stackTrace, type) => { if (message.EndsWith("Sending request: mark_inbox_messages_read")) markReadSent++; };
+		Application.logMessageReceived += countMarkRead;
+
+		var close = Find("UIRoot/PopupsRoot/Inbox(Clone)/Canvas/CloseButton").GetComponent<Button>();
+		Click("UIRoot/PopupsRoot/Inbox(Clone)/Canvas/CloseButton");
+		Run(0.1f);
+		if (close.interactable)
+			close.onClick.Invoke();
+		Assert.True(RunUntil(() => Count("Inbox(Clone)") == 0, 5), "inbox not closed");
+		Run(1);
+		Application.logMessageReceived -= countMarkRead;
+		Assert.Equal(1, markReadSent);
 	}
 }

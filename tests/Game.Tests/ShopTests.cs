@@ -2,6 +2,7 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -174,5 +175,71 @@ public class ShopTests : GameTest
 		Assert.True(RunUntil(() => GameObject.Find("OutOfSpinsPopup") != null, 2));
 		Click("OutOfSpinsPopup/Canvas/Frame/Button");
 		Assert.True(RunUntil(() => GameObject.Find("SpinsPackPopupShop/Canvas/Frame/spins_pack_small") != null, 3));
+	}
+
+	[Fact]
+	public void SkippedVideoAdLeavesTheRebootOnResumeOn()
+	{
+		Boot();
+		Shop.Instance.Show();
+		Run(2);
+		var price = Find("FreeOffersSection/free_spins_video/Price").GetComponent<Text>();
+		Assert.True(RunUntil(() => price.text == "WATCH\nAD NOW", 3));
+		Heyzap.HZIncentivizedAd.SkipForTests(true);
+		Click("FreeOffersSection/free_spins_video");
+		Assert.True(RunUntil(() => !Shop.Instance.isAnimationOn, 3));
+
+		// Five minutes away after the skipped ad: back to boot, as after any other absence.
+		PlayerLoop.ApplicationPause(true);
+		PlayerLoop.PassTime(301);
+		PlayerLoop.ApplicationPause(false);
+		Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "boot", 2), "no reboot");
+	}
+
+	[Fact]
+	public void SpecialOfferThatLosesItsIdShowsSoldOut()
+	{
+		Boot();
+		Shop.Instance.Show();
+		Run(2);
+		Assert.NotNull(GameObject.Find("SpecialOfferSection/special_offer_1"));
+		int exceptions = 0;
+		Application.LogCallback countExceptions = (message, stackTrace, type) => { if (type == LogType.Exception) exceptions++; };
+		Application.logMessageReceived += countExceptions;
+
+		EditPlayer(s => s["specialOffer"] = new JsonObject());
+		Run(0.5f);
+		Application.logMessageReceived -= countExceptions;
+		Assert.Equal(0, exceptions);
+		Assert.NotNull(GameObject.Find("special_offer_1/SoldOut"));
+		Assert.False(Find("SpecialOfferSection/special_offer_1").GetComponent<Button>().interactable);
+	}
+
+	[Fact]
+	public void ShopButtonShownWhileItsTutorialIsDueAppearsWhenTheStepEnds()
+	{
+		Boot();
+		ShopButton.Instance.startTutorialOnShow = true;
+		ShopButton.Instance.Show();
+		Assert.True(RunUntil(() => Object.FindObjectOfType<OnboardingHelper>() != null, 5), "no shop tutorial");
+		Run(1.5f);
+		Click("UIRoot/OnboardingHelper(Clone)/Canvas/Button");
+		Run(2.5f);
+		Assert.True(ShopButton.Instance.Visible);
+		Assert.Equal(Vector3.one, ShopButton.Instance.transform.localScale);
+	}
+
+	[Fact]
+	public void ShopButtonShownAgainRightAfterHidingStaysUp()
+	{
+		Boot();
+		ShopButton.Instance.Show();
+		Run(1);
+		ShopButton.Instance.Hide();
+		Run(0.2f);
+		ShopButton.Instance.Show();
+		Run(1);
+		Assert.NotNull(GameObject.Find("ShopButton(Clone)/Canvas/Button"));
+		Assert.Equal(Vector3.one, ShopButton.Instance.transform.localScale);
 	}
 }

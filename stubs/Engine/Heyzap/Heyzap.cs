@@ -15,7 +15,8 @@ namespace Heyzap
 
 	/// <summary>
 	/// An ad becomes available on the frame after a fetch; showing it reports
-	/// "incentivized_result_complete" on a later frame and uses it up until the next fetch.
+	/// "incentivized_result_complete" (or "incentivized_result_incomplete" while a test has the
+	/// player skip ads) on a later frame and uses it up until the next fetch.
 	/// </summary>
 	public static class HZIncentivizedAd
 	{
@@ -24,12 +25,14 @@ namespace Heyzap
 		const string DefaultTag = "default";
 
 		static bool available;
+		static bool skip;
 		static AdDisplayListener displayListener;
 
 		static HZIncentivizedAd()
 		{
 			PlayerLoop.Resetting += () => {
 				available = false;
+				skip = false;
 				displayListener = null;
 			};
 		}
@@ -50,9 +53,15 @@ namespace Heyzap
 			displayListener = listener;
 		}
 
+		/// <summary>Stand-in only, for tests: true makes the player skip each ad shown.</summary>
+		public static void SkipForTests(bool skip)
+		{
+			HZIncentivizedAd.skip = skip;
+		}
+
 		public static void Show()
 		{
-			string state = available ? "incentivized_result_complete" : "failed";
+			string state = !available ? "failed" : skip ? "incentivized_result_incomplete" : "incentivized_result_complete";
 			available = false;
 			Debug.Log("[Heyzap] Show: " + state);
 			PlayerLoop.RunOnMainThread(() => {
