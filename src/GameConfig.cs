@@ -30,10 +30,9 @@ public class GameConfig
 		this.spinsRefillAmount = json.GetInt("spinsRefillAmount");
 		this.spinsMax = json.GetInt("spinsMax");
 		this.spinsMaxes = new List<int>();
-		JSONArray array = json.GetArray("spinsMaxes");
-		foreach (JSONValue jsonvalue in array)
+		foreach (JSONValue spinsMaxValue in json.GetArray("spinsMaxes"))
 		{
-			this.spinsMaxes.Add(jsonvalue.Int);
+			this.spinsMaxes.Add(spinsMaxValue.Int);
 		}
 		this.serverPingInterval = json.GetInt("serverPingInterval");
 		this.serverPingIntervalWhenWaitingForPingResponse = json.GetInt("serverPingIntervalWhenWaitingForPingResponse");
@@ -42,39 +41,36 @@ public class GameConfig
 		this.serverConnectionSpinnerThreshold = json.GetInt("serverConnectionSpinnerThreshold");
 		this.rouletteChargedTileGlory = json.GetInt("rouletteChargedTileGlory");
 		this.rouletteChargedTileDuration = json.GetInt("rouletteChargedTileDuration");
-		JSONArray array2 = json.GetArray("stealPrizeRatios");
+		JSONArray stealPrizeRatiosJson = json.GetArray("stealPrizeRatios");
 		this.stealPrizeRatios = new float[]
 		{
-			(float)array2[0].Number,
-			(float)array2[1].Number,
-			(float)array2[2].Number
+			(float)stealPrizeRatiosJson[0].Number,
+			(float)stealPrizeRatiosJson[1].Number,
+			(float)stealPrizeRatiosJson[2].Number
 		};
 		this.stealBonusMultipliers = new List<float>();
-		JSONArray array3 = json.GetArray("stealBonusMultipliers");
-		foreach (JSONValue jsonvalue2 in array3)
+		foreach (JSONValue multiplierValue in json.GetArray("stealBonusMultipliers"))
 		{
-			this.stealBonusMultipliers.Add((float)jsonvalue2.Number);
+			this.stealBonusMultipliers.Add((float)multiplierValue.Number);
 		}
 		this.chargedTileGoldPrizes = new List<int>();
-		JSONArray array4 = json.GetArray("rouletteChargedTileGoldPrizes");
-		foreach (JSONValue jsonvalue3 in array4)
+		foreach (JSONValue goldPrizeValue in json.GetArray("rouletteChargedTileGoldPrizes"))
 		{
-			this.chargedTileGoldPrizes.Add(jsonvalue3.Int);
+			this.chargedTileGoldPrizes.Add(goldPrizeValue.Int);
 		}
 		this.friendSpinsGiftAmount = json.GetInt("friendSpinsGiftAmount");
-		JSONObject @object = json.GetObject("fbConnectReward");
-		this.fbConnectReward = new FBConnectReward((PrizeType)Enum.Parse(typeof(PrizeType), @object.GetString("productType")), @object.GetInt("amount"));
-		JSONObject object2 = json.GetObject("newFBFriendReward");
-		this.newFBFriendReward = new FBConnectReward((PrizeType)Enum.Parse(typeof(PrizeType), object2.GetString("productType")), object2.GetInt("amount"));
-		JSONObject object3 = json.GetObject("installFromWebReward");
-		this.installFromWebReward = new FBConnectReward((PrizeType)Enum.Parse(typeof(PrizeType), object3.GetString("productType")), object3.GetInt("amount"));
-		JSONObject object4 = json.GetObject("likeUsReward");
-		this.likeUsReward = new FBConnectReward((PrizeType)Enum.Parse(typeof(PrizeType), object4.GetString("productType")), object4.GetInt("amount"));
+		JSONObject fbConnectRewardJson = json.GetObject("fbConnectReward");
+		this.fbConnectReward = new FBConnectReward((PrizeType)Enum.Parse(typeof(PrizeType), fbConnectRewardJson.GetString("productType")), fbConnectRewardJson.GetInt("amount"));
+		JSONObject newFBFriendRewardJson = json.GetObject("newFBFriendReward");
+		this.newFBFriendReward = new FBConnectReward((PrizeType)Enum.Parse(typeof(PrizeType), newFBFriendRewardJson.GetString("productType")), newFBFriendRewardJson.GetInt("amount"));
+		JSONObject installFromWebRewardJson = json.GetObject("installFromWebReward");
+		this.installFromWebReward = new FBConnectReward((PrizeType)Enum.Parse(typeof(PrizeType), installFromWebRewardJson.GetString("productType")), installFromWebRewardJson.GetInt("amount"));
+		JSONObject likeUsRewardJson = json.GetObject("likeUsReward");
+		this.likeUsReward = new FBConnectReward((PrizeType)Enum.Parse(typeof(PrizeType), likeUsRewardJson.GetString("productType")), likeUsRewardJson.GetInt("amount"));
 		this.rouletteTiles = new List<RouletteTileState>();
-		JSONArray array5 = json.GetArray("roulettePrizes");
-		foreach (JSONValue jsonvalue4 in array5)
+		foreach (JSONValue prizeValue in json.GetArray("roulettePrizes"))
 		{
-			RouletteTileState rouletteTileState = new RouletteTileState(jsonvalue4.Obj);
+			RouletteTileState rouletteTileState = new RouletteTileState(prizeValue.Obj);
 			rouletteTileState.prizeIndex = this.rouletteTiles.Count;
 			this.rouletteTiles.Add(rouletteTileState);
 		}
@@ -90,54 +86,53 @@ public class GameConfig
 		{
 			if (json.ContainsKey(key))
 			{
-				JSONObject jsonobject = json.GetObject(key);
-				foreach (KeyValuePair<string, JSONValue> keyValuePair in jsonobject)
+				foreach (KeyValuePair<string, JSONValue> storeItemEntry in json.GetObject(key))
 				{
-					JSONObject obj = keyValuePair.Value.Obj;
+					JSONObject itemJson = storeItemEntry.Value.Obj;
 					StoreItemConfig storeItemConfig = new StoreItemConfig();
-					storeItemConfig.productId = obj.GetString("productId");
-					storeItemConfig.productType = (ProductType)Enum.Parse(typeof(ProductType), obj.GetString("productType"));
-					storeItemConfig.title = obj.GetString("title");
-					if (obj.ContainsKey("backgroundIconName"))
+					storeItemConfig.productId = itemJson.GetString("productId");
+					storeItemConfig.productType = (ProductType)Enum.Parse(typeof(ProductType), itemJson.GetString("productType"));
+					storeItemConfig.title = itemJson.GetString("title");
+					if (itemJson.ContainsKey("backgroundIconName"))
 					{
-						storeItemConfig.backgroundIconName = obj.GetString("backgroundIconName");
+						storeItemConfig.backgroundIconName = itemJson.GetString("backgroundIconName");
 					}
-					if (obj.ContainsKey("iconName"))
+					if (itemJson.ContainsKey("iconName"))
 					{
-						storeItemConfig.iconName = obj.GetString("iconName");
+						storeItemConfig.iconName = itemJson.GetString("iconName");
 					}
 					storeItemConfig.priceUSD = 0f;
-					if (obj.ContainsKey("price"))
+					if (itemJson.ContainsKey("price"))
 					{
-						storeItemConfig.priceUSD = obj.GetFloat("price");
+						storeItemConfig.priceUSD = itemJson.GetFloat("price");
 					}
 					storeItemConfig.amount = 0;
-					if (obj.ContainsKey("amount"))
+					if (itemJson.ContainsKey("amount"))
 					{
-						storeItemConfig.amount = obj.GetInt("amount");
+						storeItemConfig.amount = itemJson.GetInt("amount");
 					}
-					if (obj.ContainsKey("badgeText"))
+					if (itemJson.ContainsKey("badgeText"))
 					{
-						storeItemConfig.badgeText = obj.GetString("badgeText");
+						storeItemConfig.badgeText = itemJson.GetString("badgeText");
 					}
-					if (obj.ContainsKey("comboId") && json.ContainsKey("combos") && json.GetObject("combos").ContainsKey(obj.GetString("comboId")))
+					if (itemJson.ContainsKey("comboId") && json.ContainsKey("combos") && json.GetObject("combos").ContainsKey(itemJson.GetString("comboId")))
 					{
 						storeItemConfig.items = new List<StoreItemConfig>();
-						foreach (JSONValue jsonvalue5 in json.GetObject("combos").GetObject(obj.GetString("comboId")).GetArray("items"))
+						foreach (JSONValue comboItemValue in json.GetObject("combos").GetObject(itemJson.GetString("comboId")).GetArray("items"))
 						{
-							JSONObject obj2 = jsonvalue5.Obj;
-							StoreItemConfig storeItemConfig2 = new StoreItemConfig();
-							storeItemConfig2.productType = (ProductType)Enum.Parse(typeof(ProductType), obj2.GetString("productType"));
-							if (obj2.ContainsKey("iconName"))
+							JSONObject comboItemJson = comboItemValue.Obj;
+							StoreItemConfig comboItemConfig = new StoreItemConfig();
+							comboItemConfig.productType = (ProductType)Enum.Parse(typeof(ProductType), comboItemJson.GetString("productType"));
+							if (comboItemJson.ContainsKey("iconName"))
 							{
-								storeItemConfig2.iconName = obj2.GetString("iconName");
+								comboItemConfig.iconName = comboItemJson.GetString("iconName");
 							}
-							storeItemConfig2.amount = 0;
-							if (obj2.ContainsKey("amount"))
+							comboItemConfig.amount = 0;
+							if (comboItemJson.ContainsKey("amount"))
 							{
-								storeItemConfig2.amount = obj2.GetInt("amount");
+								comboItemConfig.amount = comboItemJson.GetInt("amount");
 							}
-							storeItemConfig.items.Add(storeItemConfig2);
+							storeItemConfig.items.Add(comboItemConfig);
 						}
 					}
 					this.storeItems[storeItemConfig.productId] = storeItemConfig;
@@ -145,68 +140,63 @@ public class GameConfig
 			}
 		}
 		this.videoRewardItemConfigs = new Dictionary<string, VideoRewardConfig>();
-		foreach (KeyValuePair<string, JSONValue> keyValuePair2 in json.GetObject("videoRewardsItems"))
+		foreach (KeyValuePair<string, JSONValue> videoRewardEntry in json.GetObject("videoRewardsItems"))
 		{
-			JSONObject obj3 = keyValuePair2.Value.Obj;
-			this.videoRewardItemConfigs.Add(obj3.GetString("productId"), new VideoRewardConfig(obj3.GetString("productId"), obj3.GetInt("cooldown")));
+			JSONObject videoRewardJson = videoRewardEntry.Value.Obj;
+			this.videoRewardItemConfigs.Add(videoRewardJson.GetString("productId"), new VideoRewardConfig(videoRewardJson.GetString("productId"), videoRewardJson.GetInt("cooldown")));
 		}
 		this.spinsBeforeShowingVideoRewards = json.GetInt("spinsBeforeShowingVideoRewards");
 		this.maxIslandsOnWeb = json.GetInt("maxIslandsOnWeb");
 		this.assetBundlesVersionName = json.GetString("assetBundlesVersionName");
 		this.islandOrder = new List<string>();
-		JSONArray array6 = json.GetArray("islandOrder");
-		foreach (JSONValue jsonvalue6 in array6)
+		foreach (JSONValue islandValue in json.GetArray("islandOrder"))
 		{
-			this.islandOrder.Add(jsonvalue6.Str);
+			this.islandOrder.Add(islandValue.Str);
 		}
 		this.zonesOrder = new List<ZoneType>();
-		JSONArray array7 = json.GetArray("zonesOrder");
-		foreach (JSONValue jsonvalue7 in array7)
+		foreach (JSONValue zoneValue in json.GetArray("zonesOrder"))
 		{
-			this.zonesOrder.Add((ZoneType)Enum.Parse(typeof(ZoneType), jsonvalue7.Str));
+			this.zonesOrder.Add((ZoneType)Enum.Parse(typeof(ZoneType), zoneValue.Str));
 		}
-		JSONObject object5 = json.GetObject("islandDisplayNames");
-		JSONObject object6 = json.GetObject("islandPrices");
-		JSONArray array8 = json.GetArray("islandResourceGeneration");
+		JSONObject islandDisplayNames = json.GetObject("islandDisplayNames");
+		JSONObject allIslandPrices = json.GetObject("islandPrices");
+		JSONArray islandResourceGeneration = json.GetArray("islandResourceGeneration");
 		this.islands = new Dictionary<string, IslandConfig>();
-		int num = 0;
-		foreach (string text in this.islandOrder)
+		int islandIndex = 0;
+		foreach (string islandName in this.islandOrder)
 		{
-			string displayName = object5.GetString(text);
-			JSONObject islandPrices = object6.GetObject(text);
-			this.islands[text] = new IslandConfig(text, displayName, islandPrices, array8[num].Obj);
-			num++;
+			string displayName = islandDisplayNames.GetString(islandName);
+			JSONObject islandPrices = allIslandPrices.GetObject(islandName);
+			this.islands[islandName] = new IslandConfig(islandName, displayName, islandPrices, islandResourceGeneration[islandIndex].Obj);
+			islandIndex++;
 		}
 		this.onboardingJson = json.GetObject("onboarding");
 		this.attackBarConfig = new AttackBarConfig();
-		JSONObject object7 = json.GetObject("attackBar");
-		this.attackBarConfig.velocity = object7.GetFloat("velocity");
-		foreach (JSONValue jsonvalue8 in object7.GetArray("slots"))
+		JSONObject attackBarJson = json.GetObject("attackBar");
+		this.attackBarConfig.velocity = attackBarJson.GetFloat("velocity");
+		foreach (JSONValue slotValue in attackBarJson.GetArray("slots"))
 		{
 			AttackBarSlotConfig attackBarSlotConfig = new AttackBarSlotConfig();
-			attackBarSlotConfig.length = jsonvalue8.Obj.GetFloat("length");
-			attackBarSlotConfig.damage = jsonvalue8.Obj.GetInt("damage");
-			JSONArray array9 = jsonvalue8.Obj.GetArray("color");
-			attackBarSlotConfig.color = new Color((float)array9[0].Int / 255f, (float)array9[1].Int / 255f, (float)array9[2].Int / 255f);
+			attackBarSlotConfig.length = slotValue.Obj.GetFloat("length");
+			attackBarSlotConfig.damage = slotValue.Obj.GetInt("damage");
+			JSONArray rgb = slotValue.Obj.GetArray("color");
+			attackBarSlotConfig.color = new Color(rgb[0].Int / 255f, rgb[1].Int / 255f, rgb[2].Int / 255f);
 			this.attackBarConfig.slots.Add(attackBarSlotConfig);
 		}
 		this.shopSectionsOrder = new List<ShopSection>();
-		JSONArray array10 = json.GetArray("shopSectionsOrder");
-		foreach (JSONValue jsonvalue9 in array10)
+		foreach (JSONValue sectionValue in json.GetArray("shopSectionsOrder"))
 		{
-			this.shopSectionsOrder.Add((ShopSection)Enum.Parse(typeof(ShopSection), jsonvalue9.Str));
+			this.shopSectionsOrder.Add((ShopSection)Enum.Parse(typeof(ShopSection), sectionValue.Str));
 		}
 		this.rateUsPopupBuildingsPurchased = new List<int>();
-		JSONArray array11 = json.GetArray("rateUsPopupBuildingsPurchased");
-		foreach (JSONValue jsonvalue10 in array11)
+		foreach (JSONValue buildingsValue in json.GetArray("rateUsPopupBuildingsPurchased"))
 		{
-			this.rateUsPopupBuildingsPurchased.Add(jsonvalue10.Int);
+			this.rateUsPopupBuildingsPurchased.Add(buildingsValue.Int);
 		}
 		this.likeUsPopupBuildingsPurchased = new List<int>();
-		JSONArray array12 = json.GetArray("likeUsPopupBuildingsPurchased");
-		foreach (JSONValue jsonvalue11 in array12)
+		foreach (JSONValue buildingsValue in json.GetArray("likeUsPopupBuildingsPurchased"))
 		{
-			this.likeUsPopupBuildingsPurchased.Add(jsonvalue11.Int);
+			this.likeUsPopupBuildingsPurchased.Add(buildingsValue.Int);
 		}
 		GameConfig.instance.isInitialized = true;
 	}

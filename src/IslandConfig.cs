@@ -13,9 +13,9 @@ public class IslandConfig
 		foreach (ZoneType zoneType in (ZoneType[])Enum.GetValues(typeof(ZoneType)))
 		{
 			this.zonePrices[zoneType] = new List<int>();
-			foreach (JSONValue jsonvalue in islandPrices.GetArray(zoneType.ToString()))
+			foreach (JSONValue priceValue in islandPrices.GetArray(zoneType.ToString()))
 			{
-				this.zonePrices[zoneType].Add(jsonvalue.Int);
+				this.zonePrices[zoneType].Add(priceValue.Int);
 			}
 		}
 		this.resourceRefillDuration = islandResourceGeneration.GetInt("refillDuration");
