@@ -121,7 +121,7 @@ public class UserState
         }
         if (json.ContainsKey("spinPacks"))
         {
-            spinPacks = (int)json.GetInt("spinPacks");
+            spinPacks = json.GetInt("spinPacks");
         }
         if (json.ContainsKey("userName"))
         {
@@ -133,106 +133,105 @@ public class UserState
         }
         if (json.ContainsKey("goldBalance"))
         {
-            goldBalance = (int)json.GetInt("goldBalance");
+            goldBalance = json.GetInt("goldBalance");
         }
         if (json.ContainsKey("gemsBalance"))
         {
-            gemsBalance = (int)json.GetInt("gemsBalance");
+            gemsBalance = json.GetInt("gemsBalance");
         }
         if (json.ContainsKey("spinsBalance"))
         {
-            spinsBalance = (int)json.GetInt("spinsBalance");
+            spinsBalance = json.GetInt("spinsBalance");
         }
         if (json.ContainsKey("spinsRefillTime"))
         {
-            spinsRefillTime = (int)json.GetInt("spinsRefillTime");
+            spinsRefillTime = json.GetInt("spinsRefillTime");
         }
         if (json.ContainsKey("lastActiveTime"))
         {
-            lastActiveTime = (int) json.GetInt("lastActiveTime");
+            lastActiveTime = json.GetInt("lastActiveTime");
         }
         if (json.ContainsKey("firstIslandCompleteTime"))
         {
-            firstIslandCompleteTime = (int) json.GetInt("firstIslandCompleteTime");
+            firstIslandCompleteTime = json.GetInt("firstIslandCompleteTime");
         }
 				if(json.ContainsKey("tutorialState")){
 						tutorialState = json.GetObject("tutorialState");
 				}
         if (json.ContainsKey("gloryPoints"))
         {
-            gloryPoints = (int)json.GetInt("gloryPoints");
+            gloryPoints = json.GetInt("gloryPoints");
         }
         if (json.ContainsKey("activeChargedTile"))
         {
-            activeChargedTile = (int)json.GetInt("activeChargedTile");
+            activeChargedTile = json.GetInt("activeChargedTile");
         }
         if (json.ContainsKey("activeRouletteGoldTiles"))
         {
-            activeRouletteGoldTiles = (int)json.GetInt("activeRouletteGoldTiles");
+            activeRouletteGoldTiles = json.GetInt("activeRouletteGoldTiles");
         }
         if (json.ContainsKey("activeStealMinMaxGold"))
         {
-            activeStealMinMaxGold = (int)json.GetInt("activeStealMinMaxGold");
+            activeStealMinMaxGold = json.GetInt("activeStealMinMaxGold");
         }
         if (json.ContainsKey("activeStealBonusMultiplier"))
         {
-            activeStealBonusMultiplier = (int)json.GetInt("activeStealBonusMultiplier");
+            activeStealBonusMultiplier = json.GetInt("activeStealBonusMultiplier");
         }
         if (json.ContainsKey("boosterLevel"))
         {
-            boosterLevel = (int)json.GetInt("boosterLevel");
+            boosterLevel = json.GetInt("boosterLevel");
         }
         if (json.ContainsKey("shields"))
         {
-            shields = (int)json.GetInt("shields");
+            shields = json.GetInt("shields");
         }
         if (json.ContainsKey("spinCount"))
         {
-            spinCount = (int)json.GetInt("spinCount");
+            spinCount = json.GetInt("spinCount");
         }
         if (json.ContainsKey("loginDialogShown"))
         {
-            isLoginDialogShown = (bool)json.GetBoolean("loginDialogShown");
+            isLoginDialogShown = json.GetBoolean("loginDialogShown");
         }
         if (json.ContainsKey("isWrathStealNotificationsEnabled"))
         {
-            IsWrathStealNotificationsEnabled = (bool)json.GetBoolean("isWrathStealNotificationsEnabled");
+            IsWrathStealNotificationsEnabled = json.GetBoolean("isWrathStealNotificationsEnabled");
         }
         if (json.ContainsKey("isGeneralNotificationsEnabled"))
         {
-            IsGeneralNotificationsEnabled = (bool)json.GetBoolean("isGeneralNotificationsEnabled");
+            IsGeneralNotificationsEnabled = json.GetBoolean("isGeneralNotificationsEnabled");
         }
         if (json.ContainsKey("isNeverShowRatePopup"))
         {
-            neverShowRatePopup = (bool)json.GetBoolean("isNeverShowRatePopup");
+            neverShowRatePopup = json.GetBoolean("isNeverShowRatePopup");
         }
 
         if (json.ContainsKey("ratePopupState"))
         {
-            RatePopupState = (int)json.GetInt("ratePopupState");
+            RatePopupState = json.GetInt("ratePopupState");
         }
         if (json.ContainsKey("likePopupState"))
         {
-            LikePopupState = (int)json.GetInt("likePopupState");
+            LikePopupState = json.GetInt("likePopupState");
         }
         if (json.ContainsKey("canWatchRewardedVideoTimes"))
         {
             // Replaced wholesale, so keys missing from the new object are dropped.
             canWatchRewardedVideoTimes = new Dictionary<string, int>();
-            JSONObject rewardVideoTimes = json.GetObject("canWatchRewardedVideoTimes");
-            foreach (KeyValuePair<string,JSONValue> pair in rewardVideoTimes)
+            foreach (KeyValuePair<string,JSONValue> pair in json.GetObject("canWatchRewardedVideoTimes"))
             {
-                canWatchRewardedVideoTimes[pair.Key] = (int)pair.Value.Int;
+                canWatchRewardedVideoTimes[pair.Key] = pair.Value.Int;
             }
         }
         if (json.ContainsKey("counters"))
         {
             counters = json.GetObject("counters");
             if(counters.ContainsKey("BuildingsPurchased")){
-                buildingsPurchased = (int)counters.GetInt("BuildingsPurchased");
+                buildingsPurchased = counters.GetInt("BuildingsPurchased");
             }
             if(counters.ContainsKey("StealsCompleted")){
-                stealsCompleted = (int)counters.GetInt("StealsCompleted");
+                stealsCompleted = counters.GetInt("StealsCompleted");
             }
         }
         if (json.ContainsKey("rank"))
@@ -242,7 +241,7 @@ public class UserState
         }
         if (json.ContainsKey("giftsPendingAmount"))
         {
-            giftsPendingAmount = (int)json.GetInt("giftsPendingAmount");
+            giftsPendingAmount = json.GetInt("giftsPendingAmount");
         }
         if (json.ContainsKey("gotFreeSpins")){
             gotFreeSpins = json.GetBoolean("gotFreeSpins");
@@ -290,8 +289,7 @@ public class UserState
         if (json.ContainsKey("inboxMessages"))
         {
             inboxMessages = new List<JSONObject>();
-            JSONArray messages = json.GetArray("inboxMessages");
-            foreach (JSONValue item in messages)
+            foreach (JSONValue item in json.GetArray("inboxMessages"))
             {
                 inboxMessages.Add(item.Obj);
             }
@@ -317,8 +315,7 @@ public class UserState
             islandHistory = new List<IslandState>();
             foreach(JSONValue item in values)
             {
-                JSONObject islandStateJSON = item.Obj;
-                IslandState islandState = new IslandState(islandStateJSON, isMe);
+                IslandState islandState = new IslandState(item.Obj, isMe);
                 islandHistory.Add(islandState);
                 if (isMe && GameConfig.Instance.isInitialized && islandState.LastResourceCollectionTime != -1)
                 {
@@ -345,11 +342,9 @@ public class UserState
         if (json.ContainsKey("fbFriendIds"))
         {
             fbFriendIds = new List<string>();
-            JSONArray values = json.GetArray("fbFriendIds");
-            foreach (JSONValue item in values)
+            foreach (JSONValue item in json.GetArray("fbFriendIds"))
             {
-                string state = item.Str;
-                fbFriendIds.Add(state);
+                fbFriendIds.Add(item.Str);
             }
             
         }
@@ -379,7 +374,7 @@ public class UserState
             {
                 foreach (ZoneType zoneType in (ZoneType[])ZoneType.GetValues(typeof(ZoneType)))
                 {
-                    totalUpgradesBought += (int) island.UpgradeLevels[zoneType];
+                    totalUpgradesBought += island.UpgradeLevels[zoneType];
                 }
             }
             return totalUpgradesBought;
