@@ -61,7 +61,7 @@ public class AppStateManager : Singleton<AppStateManager>
 						UIManager.Instance.ShowOverlayUI(true);
 					}
 				}, true).SetUpdate(false);
-				Singleton<NetworkManager>.Instance.PingServer(delegate(NetworkResponse r)
+				Singleton<NetworkManager>.Instance.PingServer(delegate(NetworkResponse response)
 				{
 					if (isWaitingForPing)
 					{

@@ -17,20 +17,20 @@ public class AppsFlyerTracker : MonoBehaviour
 
 	public static void RestoreUserFromAppsflyer(string af_sub4, string af_sub5)
 	{
-		bool flag = true;
-		foreach (string text in new string[]
+		bool idsValid = true;
+		foreach (string value in new string[]
 		{
 			af_sub4,
 			af_sub5
 		})
 		{
-			if (string.IsNullOrEmpty(text) || text.Trim().ToLower() == "null")
+			if (string.IsNullOrEmpty(value) || value.Trim().ToLower() == "null")
 			{
-				flag = false;
+				idsValid = false;
 				break;
 			}
 		}
-		if (flag)
+		if (idsValid)
 		{
 			string currentUserID = PlayerPrefs.GetString("userID");
 			if (currentUserID != af_sub4)
@@ -104,15 +104,15 @@ public class AppsFlyerTracker : MonoBehaviour
 		{
 			return;
 		}
-		Dictionary<string, string> dictionary = new Dictionary<string, string>();
-		foreach (KeyValuePair<string, JSONValue> keyValuePair in AppsFlyerTracker.m_conversionDataJO)
+		Dictionary<string, string> referrerData = new Dictionary<string, string>();
+		foreach (KeyValuePair<string, JSONValue> entry in AppsFlyerTracker.m_conversionDataJO)
 		{
-			if (keyValuePair.Value.Str != null)
+			if (entry.Value.Str != null)
 			{
-				dictionary.Add(keyValuePair.Key, keyValuePair.Value.Str);
+				referrerData.Add(entry.Key, entry.Value.Str);
 			}
 		}
-		Singleton<NetworkManager>.Instance.SetReferrer(dictionary);
+		Singleton<NetworkManager>.Instance.SetReferrer(referrerData);
 	}
 
 	public const string ShouldReceiveInstallFromWebRewardKey = "ShouldReceiveInstallFromWebReward";

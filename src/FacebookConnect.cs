@@ -56,7 +56,7 @@ public static class FacebookConnect {
 		Debug.Log("[FacebookConnect]: Logging in to Facebook...");
 		// Same flow as Connect, but the caller also receives true only after the game server
 		// accepts the token, and false on any failure.
-		FB.LogInWithReadPermissions(Permissions, (ILoginResult r) => HandleFb(r, fbResultCallbackAction));
+		FB.LogInWithReadPermissions(Permissions, (ILoginResult result) => HandleFb(result, fbResultCallbackAction));
 	}
 	
 	public static void Disconnect() {
@@ -218,8 +218,8 @@ public static class FacebookConnect {
 			int.MaxValue, 
 			"{\"campaign_name\": \"fb_invite\"}", 
 			"Greedy Gods", 
-			delegate (IAppRequestResult r) {
-				if (callback != null) callback(r);
+			delegate (IAppRequestResult result) {
+				if (callback != null) callback(result);
 			}
 		);
 	}

@@ -40,7 +40,7 @@ public class NetworkManager : Singleton<NetworkManager>
 		if (!AppStateManager.Instance.IsInBootScreen && !AppStateManager.Instance.waitingForReboot) 
 		{
 			// Find the oldest element
-			float oldestRequestTimestamp = 0;
+			float oldestRequestAge = 0;
 			int pingCount = 0;
 			List<NetworkRequestInfo> stalledRequestsToRetry = new List<NetworkRequestInfo> ();
 
@@ -58,7 +58,7 @@ public class NetworkManager : Singleton<NetworkManager>
 				// second is counted (pingCount 2).
 				if ((requestInfo.endPoint != NetworkAPIEndpoints.PING || pingCount > 1)) 
 				{
-					oldestRequestTimestamp = Mathf.Max (oldestRequestTimestamp, Time.realtimeSinceStartup - requestInfo.timestamp);
+					oldestRequestAge = Mathf.Max (oldestRequestAge, Time.realtimeSinceStartup - requestInfo.timestamp);
 				}
 				
 
@@ -75,7 +75,7 @@ public class NetworkManager : Singleton<NetworkManager>
 	
 			// The config values have floors: the timeout is at least 8 s and the spinner at least
 			// 4 s. Example: if serverConnectionTimout is 5, the timeout fires after 8 s.
-			if (oldestRequestTimestamp > Mathf.Max(GameConfig.Instance.serverConnectionTimout, 8)) 
+			if (oldestRequestAge > Mathf.Max(GameConfig.Instance.serverConnectionTimout, 8)) 
 			{
 				string requestList = string.Empty;
 				foreach (var requestInfo in pendingRequestsInfo) 
@@ -114,7 +114,7 @@ public class NetworkManager : Singleton<NetworkManager>
 				Message.Display ("connection_error", "connection_error_content", "ok")
 					.AddOnMainBtnClick (AppStateManager.Instance.Reboot);
 			} 
-			else if (oldestRequestTimestamp > Mathf.Max(GameConfig.Instance.serverConnectionSpinnerThreshold, 4)) 
+			else if (oldestRequestAge > Mathf.Max(GameConfig.Instance.serverConnectionSpinnerThreshold, 4)) 
 			{
 				UIManager.Instance.ShowModalSpinner ();
 			}
@@ -863,7 +863,7 @@ public class NetworkResponse
 	/// <summary>
 	/// Reads fields of the server envelope: serverTime, success, reason, data.
 	/// </summary>
-	public virtual int ServerTime { get { return (int)responseJson.GetInt ("serverTime"); } }
+	public virtual int ServerTime { get { return responseJson.GetInt ("serverTime"); } }
 	public virtual bool IsSuccessful { get { return responseJson.GetBoolean ("success"); } }
 	public virtual string FailureReason { get { return responseJson.GetString ("reason"); } }
 	public virtual JSONObject ResponseData { get { return responseJson.GetObject ("data"); } }
@@ -892,7 +892,7 @@ public static class PlayerPrefTools
     /// </summary>
     public static bool GetBool(string key)
     {
-        int num = PlayerPrefs.GetInt(key);
-        return !(num == 0);
+        int value = PlayerPrefs.GetInt(key);
+        return !(value == 0);
     }
 }
