@@ -29,18 +29,18 @@ public class AssetUtils
     private static void CacheGameObject(string path)
     {
         AssetUtils.cachedObjects[path] = Resources.Load<GameObject>(path);
-        GameObject o = UnityEngine.Object.Instantiate<GameObject>(AssetUtils.cachedObjects[path]);
-        Utils.Destroy(o, 0.2f);
+        GameObject instance = UnityEngine.Object.Instantiate<GameObject>(AssetUtils.cachedObjects[path]);
+        Utils.Destroy(instance, 0.2f);
     }
 
     private static AssetBundle GetAssetBundle(string bundleName)
     {
-        string text;
-        AssetBundles.LoadedAssetBundle loadedAssetBundle = AssetBundles.AssetBundleManager.GetLoadedAssetBundle(bundleName, out text);
+        string error;
+        AssetBundles.LoadedAssetBundle loadedAssetBundle = AssetBundles.AssetBundleManager.GetLoadedAssetBundle(bundleName, out error);
         // Non-null error text counts as failure even when a bundle is returned.
-        if (text != null || loadedAssetBundle == null)
+        if (error != null || loadedAssetBundle == null)
         {
-            Debug.LogError(string.Format("couldn't load asset bundle {0}: {1}", bundleName, text));
+            Debug.LogError(string.Format("couldn't load asset bundle {0}: {1}", bundleName, error));
             return null;
         }
         return loadedAssetBundle.m_AssetBundle;
@@ -58,7 +58,7 @@ public class AssetUtils
         AssetBundle assetBundle = AssetUtils.GetAssetBundle(bundleName);
         if (assetBundle == null)
         {
-            return (T)((object)null);
+            return null;
         }
         return assetBundle.LoadAsset<T>(assetName);
     }
@@ -70,26 +70,24 @@ public class AssetUtils
         {
             return null;
         }
-        GameObject original = UnityEngine.Object.Instantiate<GameObject>(asset);
-        return original;
+        return UnityEngine.Object.Instantiate<GameObject>(asset);
     }
 
     public static GameObject GetGameObject(string path)
     {
         if (AssetUtils.cachedObjects.ContainsKey(path))
         {
-            GameObject original = AssetUtils.cachedObjects[path];
-            GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(original);
+            GameObject instance = UnityEngine.Object.Instantiate<GameObject>(AssetUtils.cachedObjects[path]);
             // Instances of cached prefabs are always activated.
-            gameObject.SetActive(true);
-            return gameObject;
+            instance.SetActive(true);
+            return instance;
         }
         return UnityEngine.Object.Instantiate(Resources.Load(path)) as GameObject;
     }
 
     public static Sprite GetSprite(string bundleName, string spriteName)
     {
-        return AssetUtils.GetAsset<Sprite>(bundleName, (spriteName.EndsWith(".png") ? spriteName : (spriteName + ".png"))) as Sprite;
+        return AssetUtils.GetAsset<Sprite>(bundleName, (spriteName.EndsWith(".png") ? spriteName : (spriteName + ".png")));
     }
 
     public static Sprite GetSprite(string path)

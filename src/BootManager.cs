@@ -322,7 +322,7 @@ public class BootManager : MonoBehaviour {
 
 			if (response.ResponseData.ContainsKey("rewarded_extra_data")) {
 				var rewardedExtraData = response.ResponseData.GetObject("rewarded_extra_data");
-				int productAmount = (int) rewardedExtraData.GetInt("productAmount");
+				int productAmount = rewardedExtraData.GetInt("productAmount");
 				PrizeType productType = (PrizeType) System.Enum.Parse(typeof(PrizeType), rewardedExtraData.GetString("productType"));
 				FreeOffer.SetAnimationFromInitialized(productAmount, productType);
 			}

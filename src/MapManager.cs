@@ -332,21 +332,21 @@ public class MapManager : MonoBehaviour {
 		if (islandsOffset == false)
 		{
 			islandsOffset = true;
-			float xOffsetSign = -20;
+			float xOffset = -IslandsOffsetX;
 			foreach (GameObject island in islands) {
 				if (island == currIsland) {
-					xOffsetSign = 20;
+					xOffset = IslandsOffsetX;
 					continue;
 				}
 				if (animate)
 				{
 					// The relative tween adds to the current position rather than aiming at an
 					// absolute x.
-					island.transform.DOLocalMoveX(xOffsetSign, 0.7f, false).SetRelative(true).SetEase(Ease.InSine);
+					island.transform.DOLocalMoveX(xOffset, 0.7f, false).SetRelative(true).SetEase(Ease.InSine);
 				}
 				else
 				{
-					island.transform.localPosition = new Vector3(island.transform.localPosition.x + xOffsetSign, island.transform.localPosition.y, island.transform.localPosition.z);
+					island.transform.localPosition = new Vector3(island.transform.localPosition.x + xOffset, island.transform.localPosition.y, island.transform.localPosition.z);
 				}
 			}
 		}
@@ -361,23 +361,23 @@ public class MapManager : MonoBehaviour {
 		if (islandsOffset)
 		{
 			islandsOffset = false;
-			float xOffsetSign = 20;
+			float xOffset = IslandsOffsetX;
 			if (currIsland == null)
 			{
 				currIsland = HomeIsland;
 			}
 			foreach (GameObject island in islands) {
 				if (island == currIsland) {
-					xOffsetSign = -20;
+					xOffset = -IslandsOffsetX;
 					continue;
 				}
 				if (animate)
 				{
-					island.transform.DOLocalMoveX(xOffsetSign, 0.7f, false).SetRelative(true).SetEase(Ease.OutSine);
+					island.transform.DOLocalMoveX(xOffset, 0.7f, false).SetRelative(true).SetEase(Ease.OutSine);
 				}
 				else
 				{
-					island.transform.localPosition = new Vector3(island.transform.localPosition.x + xOffsetSign, island.transform.localPosition.y, island.transform.localPosition.z);
+					island.transform.localPosition = new Vector3(island.transform.localPosition.x + xOffset, island.transform.localPosition.y, island.transform.localPosition.z);
 				}
 			}
 		}

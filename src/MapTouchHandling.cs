@@ -2,7 +2,7 @@ using DG.Tweening;
 using UnityEngine;
 
 public class MapTouchHandling : MonoBehaviour {
-	public const int ZoneZone = 0;
+	public const int TouchZoneIndex = 0;
 	private const float ScrollReferenceZ = 17.4f;
 	private const float ShortPressDuration = 0.5f;
 	private float m_pressTime = -Mathf.Infinity;
@@ -34,8 +34,8 @@ public class MapTouchHandling : MonoBehaviour {
 
 	private Vector2 m_scrollVelocity;
 
-	private void OnJustUniReleased(TouchZone zoneZone) {
-		Vector2 uniDragVel = zoneZone.GetReleasedUniDragVel();
+	private void OnJustUniReleased(TouchZone zone) {
+		Vector2 uniDragVel = zone.GetReleasedUniDragVel();
 		// Converts pixel velocity to world units at the reference depth. UpdateCamera then spends
 		// it as inertia.
 		m_scrollVelocity = Camera.main.UnitsPerPixel(ScrollReferenceZ) * uniDragVel;
@@ -114,7 +114,7 @@ public class MapTouchHandling : MonoBehaviour {
 	}
 
 	private void UpdateTouch() {
-		TouchZone zone = Ctrl.GetZone(ZoneZone);
+		TouchZone zone = Ctrl.GetZone(TouchZoneIndex);
 
 		if (zone.JustUniPressed()) {
 			m_scrollVelocity = Vector2.zero;

@@ -75,8 +75,8 @@ public class Worshipper : MonoBehaviour
 		{
 			if (this.waveWhenIdle && this.nextWaveTime < Time.time)
 			{
-				float num = (!this.upgraded) ? UnityEngine.Random.Range(8f, 12f) : 3f;
-				this.nextWaveTime = Time.time + num;
+				float waveDelay = (!this.upgraded) ? UnityEngine.Random.Range(8f, 12f) : 3f;
+				this.nextWaveTime = Time.time + waveDelay;
 				this.skeletonAnimation.state.AddAnimation(0, "wave", false, 0f);
 				if (this.playSounds)
 				{
