@@ -232,7 +232,7 @@ public class FreeOfferItem : MonoBehaviour {
 
                    UIManager.Instance.DisableAutomaticUIUpdates();
 
-                   NetworkManager.Instance.GetVideoReward(m_productID, (NetworkResponse r) =>
+                   NetworkManager.Instance.GetVideoReward(m_productID, (NetworkResponse response) =>
 
                    {                        
 
@@ -250,18 +250,18 @@ public class FreeOfferItem : MonoBehaviour {
 
 
 
-                       if (r.IsSuccessful)
+                       if (response.IsSuccessful)
 
                        {
 
-                           int _productAmount = r.ResponseData.GetInt("productAmount");
+                           int _productAmount = response.ResponseData.GetInt("productAmount");
 
 
 
                            // Enum.Parse throws if the server sends a type name that PrizeType
                            // lacks. The callback would then stop before OnAnimationEnd, and the
                            // shop would stay locked.
-                           switch ((PrizeType)Enum.Parse(typeof(PrizeType), r.ResponseData.GetString("productType")))
+                           switch ((PrizeType)Enum.Parse(typeof(PrizeType), response.ResponseData.GetString("productType")))
 
                            {
 
@@ -463,23 +463,23 @@ public class FreeOfferItem : MonoBehaviour {
 
 
 
-        GameObject _PS = AssetUtils.GetGameObject("UI/Shop/FreeOfferPrizePS");
+        GameObject _prizePS = AssetUtils.GetGameObject("UI/Shop/FreeOfferPrizePS");
 
         // Placed 22.6 units in front of the perspective UI camera. The shield spine uses the same
         // offset so both start at one point.
-        _PS.transform.position = GameManager.Instance.perspectiveUICamera.transform.position + new Vector3(0.0f, 0.0f, 22.6f);
+        _prizePS.transform.position = GameManager.Instance.perspectiveUICamera.transform.position + new Vector3(0.0f, 0.0f, 22.6f);
 
-        _PS.layer = LayerMask.NameToLayer("UIPerspective");
-
-
-
-        _PS.GetComponent<ParticleSystem>().Play();
-
-        Utils.Destroy(_PS, _PS.GetComponent<ParticleSystem>().duration);
+        _prizePS.layer = LayerMask.NameToLayer("UIPerspective");
 
 
 
-        Camera _uiPerspectiveCamera = GameObject.Find("UICamera").GetComponent<Camera>();
+        _prizePS.GetComponent<ParticleSystem>().Play();
+
+        Utils.Destroy(_prizePS, _prizePS.GetComponent<ParticleSystem>().duration);
+
+
+
+        Camera _uiCamera = GameObject.Find("UICamera").GetComponent<Camera>();
 
         var shieldSkeletonAnim = AssetUtils.GetGameObject("UI/Shop/IconShield").GetComponent<SkeletonAnimation>();
 
@@ -495,7 +495,7 @@ public class FreeOfferItem : MonoBehaviour {
 
         // Aims 0.27 above the next shield slot, with z set opposite the UI camera so the shield
         // lands in the same plane.
-        _shieldTargetPosition = new Vector3(_shieldTargetPosition.x, _shieldTargetPosition.y + 0.27f, -_uiPerspectiveCamera.transform.position.z);
+        _shieldTargetPosition = new Vector3(_shieldTargetPosition.x, _shieldTargetPosition.y + 0.27f, -_uiCamera.transform.position.z);
 
 
 
@@ -515,9 +515,9 @@ public class FreeOfferItem : MonoBehaviour {
 
                 GameObject _hitPS = AssetUtils.GetGameObject("Common/Particles/ShieldHitPS");
 
-                Vector3 terrainHitPSPosition = _shieldTargetPosition - new Vector3(0.0f, 0.25f, 0.0f);
+                Vector3 hitPSPosition = _shieldTargetPosition - new Vector3(0.0f, 0.25f, 0.0f);
 
-                _hitPS.transform.position = terrainHitPSPosition;
+                _hitPS.transform.position = hitPSPosition;
 
                 _hitPS.GetComponent<ParticleSystem>().Play();
 

@@ -80,23 +80,23 @@ public class IAPPopupShop : Popup {
 
                {
 
-                   IAPStoreItemBehaviour _iapStoreItem = AssetUtils.GetGameObject(string.Format("UI/Shop/{0}Item", productType)).GetComponent<IAPStoreItemBehaviour>();
+                   IAPStoreItemBehaviour _itemBehaviour = AssetUtils.GetGameObject(string.Format("UI/Shop/{0}Item", productType)).GetComponent<IAPStoreItemBehaviour>();
 
-                   _iapStoreItem.name = _item.ProductID;
+                   _itemBehaviour.name = _item.ProductID;
 
-                   _iapStoreItem.transform.SetParent(m_frame);
+                   _itemBehaviour.transform.SetParent(m_frame);
 
-                   _iapStoreItem.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+                   _itemBehaviour.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 
                    // Rows are 421 units apart starting at y 383. Index modulo 3 means a fourth
                    // item overlaps the first.
-                   _iapStoreItem.transform.localPosition = new Vector3(0.0f, 383 - (421 * (_index % 3)), 0.0f);
+                   _itemBehaviour.transform.localPosition = new Vector3(0.0f, 383 - (421 * (_index % 3)), 0.0f);
 
 
 
                    // Only products the store returned get a tile, so the index counts shown items,
                    // not config entries.
-                   _iapStoreItem.Init(_item, _index, this.OnIAPClick, this.OnIAPComplete, this.OnIAPDone);
+                   _itemBehaviour.Init(_item, _index, this.OnIAPClick, this.OnIAPComplete, this.OnIAPDone);
 
 
 

@@ -340,13 +340,13 @@ public class IAPStoreItemBehaviour : MonoBehaviour {
 
    {
 
-       ParticleSystem.Burst[] burst = GetSpinsBursts(index);  
+       ParticleSystem.Burst[] _bursts = GetSpinsBursts(index);  
 
-       float _particlesDelay = 0.2f * burst.Length;
+       float _particlesDelay = 0.2f * _bursts.Length;
 
 
 
-       CommonAnimations.ShowKidGivesParticlesAnimation(productType, productAmount, burst, _particlesDelay);
+       CommonAnimations.ShowKidGivesParticlesAnimation(productType, productAmount, _bursts, _particlesDelay);
 
 
 

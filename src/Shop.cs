@@ -60,7 +60,7 @@ public class Shop : UnityEngine.MonoBehaviour {
         foreach (Image image in m_ImagesToScreenWidth) {
             image.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, screenRect.width);
         }
-        m_scrollView.onValueChanged.AddListener(v2 => {
+        m_scrollView.onValueChanged.AddListener(scrollPosition => {
             // The resource bar is hidden once the helper marker has been scrolled to world y 6.3
             // or above.
             if (m_helper.position.y >= 6.3f) {
@@ -131,7 +131,7 @@ public class Shop : UnityEngine.MonoBehaviour {
             item.Init(entry.Value);
             offerIndex++;
         }
-        SetGBColors();
+        SetBackgroundColors();
         // Scrolling is only enabled with more than two configured sections; ScrollToSection is
         // skipped in Show when it is disabled.
         m_scrollView.enabled = GameConfig.Instance.shopSectionsOrder.Count > 2;
@@ -140,7 +140,7 @@ public class Shop : UnityEngine.MonoBehaviour {
         DOVirtual.DelayedCall(1f, initIAPSections, false);
     }
 
-    private void SetGBColors() {
+    private void SetBackgroundColors() {
         int colorIndex = 0;
         for (int i = 0; i < GameConfig.Instance.shopSectionsOrder.Count; i++) {
             ShopSection section = GameConfig.Instance.shopSectionsOrder[i];
@@ -187,7 +187,7 @@ public class Shop : UnityEngine.MonoBehaviour {
             SpecialOfferItem item = AssetUtils.GetGameObject("UI/Shop/SpecialOfferItem").GetComponent<SpecialOfferItem>();
             Vector3 position = item.transform.localPosition;
             item.transform.SetParent(specialOfferSection.transform);
-            // Index 1 keeps the item after the section's first child, which SetGBColors looks up
+            // Index 1 keeps the item after the section's first child, which SetBackgroundColors looks up
             // by the name "Background".
             item.transform.SetSiblingIndex(1);
             item.transform.localPosition = position;

@@ -45,8 +45,8 @@ public class SpinPackIcon : MonoBehaviour
             m_button.transform.DOKill();
 
             // animate text scale
-            Vector3 newTextScale = new Vector3(1.1f * textScale.x, 1.1f * textScale.y, textScale.z);
-            m_amountText.transform.DOScale(newTextScale, 0.1f).OnComplete(() => {
+            Vector3 newScale = new Vector3(1.1f * textScale.x, 1.1f * textScale.y, textScale.z);
+            m_amountText.transform.DOScale(newScale, 0.1f).OnComplete(() => {
                 m_amountText.transform.DOScale(textScale, 0.2f);
             });
 
@@ -59,8 +59,8 @@ public class SpinPackIcon : MonoBehaviour
 
 
             // animate button scale
-            newTextScale = new Vector3(1.1f * buttonScale.x, 1.1f * buttonScale.y, buttonScale.z);
-            m_button.transform.DOScale(newTextScale, 0.1f).OnComplete(() =>
+            newScale = new Vector3(1.1f * buttonScale.x, 1.1f * buttonScale.y, buttonScale.z);
+            m_button.transform.DOScale(newScale, 0.1f).OnComplete(() =>
             {
                 m_button.transform.DOScale(buttonScale, 0.2f);
             });
@@ -93,7 +93,7 @@ public class SpinPackIcon : MonoBehaviour
 
         m_button.onClick.AddListener(UIManager.Instance.ShowSpinPacksPopup);
 
-        m_grayScale = m_button.transform.transform.GetComponent<GrayScale>();
+        m_grayScale = m_button.transform.GetComponent<GrayScale>();
         m_grayScale.enabled = (amount == 0);
 
         gameObject.SetActive(false);
@@ -110,8 +110,7 @@ public class SpinPackIcon : MonoBehaviour
         transform.SetParent(GameObject.Find("UIRoot").transform, false);
         transform.position = new Vector3(showPosX, showPosY, transform.position.z);
 
-        Canvas canvas = (Canvas)GetComponentInChildren<Canvas>();
-        canvas.worldCamera = GameManager.Instance.uiCamera;
+        GetComponentInChildren<Canvas>().worldCamera = GameManager.Instance.uiCamera;
 
         // immediately hide
         transform.localScale = Vector3.zero;
