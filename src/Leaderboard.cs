@@ -43,8 +43,7 @@ public class Leaderboard : MonoBehaviour
     /// </summary>
     public static Leaderboard Create()
     {
-        Leaderboard leaderboard = null;
-        leaderboard = AssetUtils.GetGameObject("UI/Leaderboard/Leaderboard").GetComponent<Leaderboard>();
+        Leaderboard leaderboard = AssetUtils.GetGameObject("UI/Leaderboard/Leaderboard").GetComponent<Leaderboard>();
         leaderboard.Hide(false);
         return leaderboard;
     }
@@ -57,28 +56,28 @@ public class Leaderboard : MonoBehaviour
         Visible = true;
         m_overlayUI.GetComponentInChildren<Canvas>().worldCamera = GameManager.Instance.uiCamera;
 
-        Rect ar = GameManager.Instance.uiCamera.pixelRect;
+        Rect pixelRect = GameManager.Instance.uiCamera.pixelRect;
 
         // Converts the camera's pixel width into local units. Divide by pixels-per-unit to get
         // world units, then by lossyScale to undo parent scaling. The result is that the view
         // spans the full screen width whatever the aspect ratio.
-        m_scrollView.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, ar.width / GameManager.Instance.UIPixelsPerUnit() / m_scrollView.GetComponent<RectTransform>().lossyScale.x);
+        m_scrollView.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, pixelRect.width / GameManager.Instance.UIPixelsPerUnit() / m_scrollView.GetComponent<RectTransform>().lossyScale.x);
         // The height is 1.8 times the orthographic half-height, so the view covers 90% of the
         // visible height.
         m_scrollView.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, ((GameManager.Instance.uiCamera.orthographicSize / m_scrollView.GetComponent<RectTransform>().lossyScale.y) * 1.8f));
 
-        m_topGoldLine.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, ar.width / GameManager.Instance.UIPixelsPerUnit() / m_topGoldLine.rectTransform.lossyScale.x);
-        m_background.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, ar.width / GameManager.Instance.UIPixelsPerUnit() / m_background.rectTransform.lossyScale.x);
+        m_topGoldLine.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, pixelRect.width / GameManager.Instance.UIPixelsPerUnit() / m_topGoldLine.rectTransform.lossyScale.x);
+        m_background.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, pixelRect.width / GameManager.Instance.UIPixelsPerUnit() / m_background.rectTransform.lossyScale.x);
 
         // Add throws on a duplicate key, so the dictionary is cleared first. Two sprites with the
         // same name in the atlas would still throw.
         m_spriteAtlas.Clear();
-        foreach (Sprite s in AssetUtils.GetSpritesFromAtlas("UI/Leaderboard/LeaderboardAtlas"))
+        foreach (Sprite sprite in AssetUtils.GetSpritesFromAtlas("UI/Leaderboard/LeaderboardAtlas"))
         {
-            m_spriteAtlas.Add(s.name, s);
+            m_spriteAtlas.Add(sprite.name, sprite);
         }
 
-        m_scrollView.onValueChanged.AddListener((Vector2 v2) =>
+        m_scrollView.onValueChanged.AddListener((Vector2 scrollPosition) =>
         {
             // Once the gold line has scrolled above world y 4.2 it would overlap the resource bar,
             // so the bar is hidden until the line scrolls back down.
@@ -141,9 +140,9 @@ public class Leaderboard : MonoBehaviour
         Singleton<NetworkManager>.Instance.GetFriendsLeaderboard((NetworkResponse response) =>
         {
 
-            var fgst = response.ResponseData.GetObject("friendGiftsSentTimes");
-            var fgsp = response.ResponseData.GetArray("friendGiftsSentPending");
-            var fgrp = response.ResponseData.GetObject("friendGiftsReceivePending");
+            var friendGiftsSentTimes = response.ResponseData.GetObject("friendGiftsSentTimes");
+            var friendGiftsSentPending = response.ResponseData.GetArray("friendGiftsSentPending");
+            var friendGiftsReceivePending = response.ResponseData.GetObject("friendGiftsReceivePending");
             // Friends are only listed while logged in to Facebook. Otherwise an empty array leaves
             // the friends tab with just the connect item.
             var friends = FB.IsLoggedIn ? response.ResponseData.GetArray("friends") : new Boomlagoon.JSON.JSONArray();
@@ -152,22 +151,22 @@ public class Leaderboard : MonoBehaviour
             var globals = response.ResponseData.ContainsKey("global") ? response.ResponseData.GetArray("global") : new Boomlagoon.JSON.JSONArray();
             int selfRankingPosition = response.ResponseData.GetInt("selfRankingPosition");
 
-            // The same loop builds both tabs. cont restarts at 0 per tab, so both rank numbers and
+            // The same loop builds both tabs. rowIndex restarts at 0 per tab, so both rank numbers and
             // podium slots count from the top of each list.
             foreach (Tab tab in System.Enum.GetValues(typeof(Tab)))
             {
-                int cont = 0;
+                int rowIndex = 0;
                 Boomlagoon.JSON.JSONArray collection = tab == Tab.Friends ? friends : globals;
-                foreach (var f in collection)
+                foreach (var userJson in collection)
                 {
-                    UserState us = new UserState();
-                    us.InitFromJson(f.Obj, false);
+                    UserState userState = new UserState();
+                    userState.InitFromJson(userJson.Obj, false);
 
                     LeaderboardFriend friend;
                     // The player's own entry on the global list uses the wide "High" prefab and
                     // shows the server rank when that rank is above 99. This relies on the server
                     // appending the player after the top entries.
-                    if (UserState.CurrentPlayer.userID.Equals(us.userID) && selfRankingPosition > 99 && tab == Tab.Global)
+                    if (UserState.CurrentPlayer.userID.Equals(userState.userID) && selfRankingPosition > 99 && tab == Tab.Global)
                     {
                         friend = AssetUtils.GetGameObject("UI/Leaderboard/LeaderboardFriendHigh").GetComponent<LeaderboardFriend>();
                     }
@@ -197,13 +196,13 @@ public class Leaderboard : MonoBehaviour
 
                     // A missing key means no gift was ever sent, so the time is 0 and the cooldown
                     // check treats it as long expired.
-                    var giftSentTime = fgst.ContainsKey(us.userID) ? fgst.GetInt(us.userID) : 0;
+                    var giftSentTime = friendGiftsSentTimes.ContainsKey(userState.userID) ? friendGiftsSentTimes.GetInt(userState.userID) : 0;
 
                     bool isGiftSentPending = false;
-                    foreach (var utp in fgsp)
+                    foreach (var pendingUser in friendGiftsSentPending)
                     {
-                        string userId = utp.Str;
-                        if (userId == us.userID)
+                        string userId = pendingUser.Str;
+                        if (userId == userState.userID)
                         { 
                             isGiftSentPending = true;
                         }
@@ -211,14 +210,14 @@ public class Leaderboard : MonoBehaviour
 
                     // The first three entries of each tab also get a podium figure.
                     // m_podiumFriendPositions must hold at least three positions.
-                    if (cont < 3)
+                    if (rowIndex < 3)
                     {
                         var podiumFriend = AssetUtils.GetGameObject("UI/Leaderboard/PodiumFriend");
 
                         scale = podiumFriend.transform.localScale;
                         podiumFriend.transform.SetParent(m_scrollContent.Find("Top"));
                         podiumFriend.transform.localScale = scale;
-                        podiumFriend.transform.localPosition = m_podiumFriendPositions[cont];
+                        podiumFriend.transform.localPosition = m_podiumFriendPositions[rowIndex];
 
 
                         if (tab == Tab.Friends)
@@ -230,7 +229,7 @@ public class Leaderboard : MonoBehaviour
                             m_globalItems.Add(podiumFriend.gameObject);
                         }
 
-                        var userNameArray = us.userName.Trim().Split(' ');
+                        var userNameArray = userState.userName.Trim().Split(' ');
                         var lastName = userNameArray[userNameArray.Length - 1];
 
                         // Shows the first name plus the initial of the last word, e.g. "Ana Maria
@@ -247,8 +246,8 @@ public class Leaderboard : MonoBehaviour
 
                     // Row colours cycle through m_backgroundColors starting at index 1. With 3
                     // colours, ranks 1, 2, 3, 4 use indices 1, 2, 0, 1.
-                    friend.Init(us, giftSentTime, isGiftSentPending, fgrp.ContainsKey(us.userID), tab == Tab.Friends, m_backgroundColors[(cont + 1) % m_backgroundColors.Length], UserState.CurrentPlayer.userID.Equals(us.userID) && selfRankingPosition > 99 && tab == Tab.Global ? selfRankingPosition : cont + 1, m_spriteAtlas);
-                    cont++;
+                    friend.Init(userState, giftSentTime, isGiftSentPending, friendGiftsReceivePending.ContainsKey(userState.userID), tab == Tab.Friends, m_backgroundColors[(rowIndex + 1) % m_backgroundColors.Length], UserState.CurrentPlayer.userID.Equals(userState.userID) && selfRankingPosition > 99 && tab == Tab.Global ? selfRankingPosition : rowIndex + 1, m_spriteAtlas);
+                    rowIndex++;
                 }
             }
 
@@ -278,10 +277,10 @@ public class Leaderboard : MonoBehaviour
                 Text title = fbInvite.transform.Find("Title").GetComponent<Text>();
                 title.text = Localize.Get("get_free_spins");
 
-                Text c = fbInvite.transform.Find("Text").GetComponent<Text>();
+                Text contentText = fbInvite.transform.Find("Text").GetComponent<Text>();
                 // The reward amount is multiplied by SpinsMax, so it is counted in full spin bars.
                 // For example, 2 × 50 shows 100 spins.
-                c.text = string.Format(Localize.Get("fb_invite_content_spins"), GameConfig.Instance.newFBFriendReward.amount * UserState.CurrentPlayer.SpinsMax);
+                contentText.text = string.Format(Localize.Get("fb_invite_content_spins"), GameConfig.Instance.newFBFriendReward.amount * UserState.CurrentPlayer.SpinsMax);
             }
             else
             {
@@ -305,11 +304,11 @@ public class Leaderboard : MonoBehaviour
                 GameObject icon = fbConnect.transform.Find(GameConfig.Instance.fbConnectReward.type.ToString() + "Icon").gameObject;
                 icon.SetActive(true);
 
-                Text c = fbConnect.transform.Find("Text").GetComponent<Text>();
-                c.text = string.Format(Localize.Get("leaderboard_fb_connect_content_spins"), GameConfig.Instance.fbConnectReward.amount * UserState.CurrentPlayer.SpinsMax);
+                Text contentText = fbConnect.transform.Find("Text").GetComponent<Text>();
+                contentText.text = string.Format(Localize.Get("leaderboard_fb_connect_content_spins"), GameConfig.Instance.fbConnectReward.amount * UserState.CurrentPlayer.SpinsMax);
 
-                Button b = fbConnect.transform.Find("Button").GetComponent<Button>();
-                b.onClick.AddListener(() =>
+                Button fbConnectButton = fbConnect.transform.Find("Button").GetComponent<Button>();
+                fbConnectButton.onClick.AddListener(() =>
                 {
                     FacebookConnect.ConnectWithCallback((bool connectResult) =>
                     {

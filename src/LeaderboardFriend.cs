@@ -32,14 +32,14 @@ public class LeaderboardFriend : MonoBehaviour
 
     private void Awake()
     {
-        Rect ar = GameManager.Instance.uiCamera.pixelRect;
+        Rect pixelRect = GameManager.Instance.uiCamera.pixelRect;
         // The row backgrounds are stretched to the raw pixel width, unlike the unit-converted
         // widths in Leaderboard.
-        Background.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, ar.width);
+        Background.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, pixelRect.width);
 
-        foreach (Image i in SelfBG.GetComponentsInChildren<Image>())
+        foreach (Image image in SelfBG.GetComponentsInChildren<Image>())
         {
-            i.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, ar.width);
+            image.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, pixelRect.width);
         }
 
         m_buttonImg = m_button.GetComponent<Image>();

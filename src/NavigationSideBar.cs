@@ -133,19 +133,19 @@ public class NavigationSideBar : MonoBehaviour {
             // takes 3.7 s.
             int step = Mathf.Abs(num - badges[navBtn]);
             badges[navBtn] = num;
-            Transform buttonTransform = transform.Find(string.Format("Canvas/NavButton_{0}/Badge", navBtn));
+            Transform badgeTransform = transform.Find(string.Format("Canvas/NavButton_{0}/Badge", navBtn));
             // Zero or negative counts hide the badge.
             if (num <= 0) {
-                buttonTransform.gameObject.SetActive(false);
+                badgeTransform.gameObject.SetActive(false);
             }
             else {
-                buttonTransform.gameObject.SetActive(true);
-                Text text = buttonTransform.Find("Text").GetComponent<Text>();
+                badgeTransform.gameObject.SetActive(true);
+                Text badgeText = badgeTransform.Find("Text").GetComponent<Text>();
                 if (tweenText) {
-                    Utils.TweenText(text, num, Mathf.Min(5f, 0.1f * step));
+                    Utils.TweenText(badgeText, num, Mathf.Min(5f, 0.1f * step));
                 }
                 else {
-                    text.text = num.ToString();
+                    badgeText.text = num.ToString();
                 }
             }
         }

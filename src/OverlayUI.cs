@@ -35,13 +35,13 @@ public class OverlayUI : MonoBehaviour {
         return this;
     }
 
-    public OverlayUI Show(bool spinner) {
+    public OverlayUI Show(bool showSpinner) {
         gameObject.SetActive(true);
         m_overlay.DOKill();
         // Ignores time scale so the dim still fades in while the game is paused; the spinner fade
         // does not.
         m_overlay.DOFade(0.5f, 0.5f).SetEase(Ease.OutExpo).SetUpdate(UpdateType.Normal, true);
-        if (spinner) {
+        if (showSpinner) {
             m_spinner.DOKill();
             m_spinner.DOFade(1f, 0.5f).SetEase(Ease.OutExpo);
             m_spinner.transform.DOKill();

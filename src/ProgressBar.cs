@@ -60,8 +60,8 @@ public class ProgressBar : MonoBehaviour
         {
             // Clip is the unfilled fraction; with animatedValue 30 and maxValue 120 it is 0.75. A
             // zero maximum clips fully.
-            float newAnimationProgress = maxValue == 0 ? 1 : 1 - (float)animatedValue / maxValue;
-            float newPendingAnimationProgress = maxValue == 0 ? 1 : 1 - (float)pendingAnimatedValue / maxValue;
+            float newAnimationProgress = maxValue == 0 ? 1 : 1 - animatedValue / maxValue;
+            float newPendingAnimationProgress = maxValue == 0 ? 1 : 1 - pendingAnimatedValue / maxValue;
             // Sprites are written only when a fraction changed, since this runs every frame.
             if (newAnimationProgress != currAnimationProgress || newPendingAnimationProgress != currPendingAnimationProgress)
             {
@@ -185,16 +185,16 @@ public class ProgressBar : MonoBehaviour
                 DOTween.To(() => progressSprite._MinGrad, x => progressSprite._MinGrad = x, progressSprite._MinGrad, animationDuration).SetEase(Ease.OutCubic);
                 // The top end overshoots the target by 0.25 and the low end moves to the target,
                 // both starting after 0.2 seconds.
-                DOTween.To(() => progressSprite._MaxGrad, x => progressSprite._MaxGrad = x, (float)targetValue / (float)maxValue + 0.25f, pendingAnimationDuration + animationDuration + pendingAnimationDelay).SetEase(Ease.InExpo).SetDelay(0.2f);
-                DOTween.To(() => progressSprite._MinGrad, x => progressSprite._MinGrad = x, (float)targetValue / (float)maxValue, pendingAnimationDuration + animationDuration + pendingAnimationDelay).SetEase(Ease.InExpo).SetDelay(0.2f);
+                DOTween.To(() => progressSprite._MaxGrad, x => progressSprite._MaxGrad = x, (float)targetValue / maxValue + 0.25f, pendingAnimationDuration + animationDuration + pendingAnimationDelay).SetEase(Ease.InExpo).SetDelay(0.2f);
+                DOTween.To(() => progressSprite._MinGrad, x => progressSprite._MinGrad = x, (float)targetValue / maxValue, pendingAnimationDuration + animationDuration + pendingAnimationDelay).SetEase(Ease.InExpo).SetDelay(0.2f);
             }
             else
             {
                 progressSprite._MinRightGrad = 1f - progressSprite._ClipRight;
                 progressSprite._MaxRightGrad = ((float)targetValue / maxValue + progressSprite._MinRightGrad) / 2;
                 DOTween.To(() => progressSprite._MinRightGrad, x => progressSprite._MinRightGrad = x, progressSprite._MinRightGrad, animationDuration).SetEase(Ease.OutCubic);
-                DOTween.To(() => progressSprite._MaxRightGrad, x => progressSprite._MaxRightGrad = x, (float)targetValue / (float)maxValue + 0.25f, pendingAnimationDuration + animationDuration + pendingAnimationDelay).SetEase(Ease.InExpo).SetDelay(0.2f);
-                DOTween.To(() => progressSprite._MinRightGrad, x => progressSprite._MinRightGrad = x, (float)targetValue / (float)maxValue, pendingAnimationDuration + animationDuration + pendingAnimationDelay).SetEase(Ease.InExpo).SetDelay(0.2f);
+                DOTween.To(() => progressSprite._MaxRightGrad, x => progressSprite._MaxRightGrad = x, (float)targetValue / maxValue + 0.25f, pendingAnimationDuration + animationDuration + pendingAnimationDelay).SetEase(Ease.InExpo).SetDelay(0.2f);
+                DOTween.To(() => progressSprite._MinRightGrad, x => progressSprite._MinRightGrad = x, (float)targetValue / maxValue, pendingAnimationDuration + animationDuration + pendingAnimationDelay).SetEase(Ease.InExpo).SetDelay(0.2f);
             }
         }
     }

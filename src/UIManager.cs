@@ -149,12 +149,10 @@ public class UIManager : MonoBehaviour {
 
     public void MoveToLayer(GameObject obj, string layerName, string sortingLayerName) {
         // Inactive children are included so hidden parts move layer too.
-        Transform[] transforms = obj.GetComponentsInChildren<Transform>(true);
-        foreach (Transform tr in transforms)
+        foreach (Transform tr in obj.GetComponentsInChildren<Transform>(true))
             tr.gameObject.layer = LayerMask.NameToLayer(layerName);
         
-        Renderer[] renderers = obj.GetComponentsInChildren<Renderer>(true);
-        foreach (Renderer renderer in renderers)
+        foreach (Renderer renderer in obj.GetComponentsInChildren<Renderer>(true))
             renderer.sortingLayerName = sortingLayerName;
     }
 
@@ -189,8 +187,8 @@ public class UIManager : MonoBehaviour {
 
     public void PopCurrentPopupUI() {
         if (popupsRoot.childCount > 0) {
-            var popupRoot = popupsRoot.GetChild(popupsRoot.childCount - 1);
-            var go = popupRoot.gameObject;
+            var topPopupTransform = popupsRoot.GetChild(popupsRoot.childCount - 1);
+            var go = topPopupTransform.gameObject;
             var popup = go.GetComponent<Popup>();
             // The last child is the topmost popup. It closes only through its own close button,
             // and only when it allows background clicks; otherwise the click or back key is
@@ -256,8 +254,8 @@ public class UIManager : MonoBehaviour {
         }
     }
 
-    public void ShowOverlayUI(bool spinner) {
-        overlayUI.Show(spinner);
+    public void ShowOverlayUI(bool showSpinner) {
+        overlayUI.Show(showSpinner);
     }
 
     public void HideOverlayUI() {
@@ -336,9 +334,9 @@ public class UIManager : MonoBehaviour {
         btnText.text = string.Format(Localize.Get("get_x_spins"), UserState.CurrentPlayer.SpinsMax);
         getFreeSpinsPopup.GetComponent<Popup>().AddOnMainBtnClick(() => {
            
-            Singleton<NetworkManager>.Instance.GetFreeSpins(IsInstallFromWebReward, (r) => {
+            Singleton<NetworkManager>.Instance.GetFreeSpins(IsInstallFromWebReward, (response) => {
                
-                if (r.IsSuccessful && IsInstallFromWebReward) {
+                if (response.IsSuccessful && IsInstallFromWebReward) {
                     PlayerPrefs.DeleteKey("ShouldReceiveInstallFromWebReward");
                     int rateTypeFromConfig = 0;
                     // Counts the thresholds reached, capped at the last index. With thresholds 3,
@@ -356,7 +354,7 @@ public class UIManager : MonoBehaviour {
                 // succeeded; only the prize animation depends on success.
                 GameManager.Instance.ShowNextPopup();
                 getFreeSpinsPopup.GetComponent<Popup>().Close();
-                if (r.IsSuccessful) {
+                if (response.IsSuccessful) {
                     CommonAnimations.PlayAnimationByPrize(1, PrizeType.SpinsPack, null);
                 }
             });
@@ -441,9 +439,9 @@ public class UIManager : MonoBehaviour {
         string name = "ConsumeCoupon";
         if (IsDisplayingPopup(name))
             return;
-        GameObject enterNamePopup = AssetUtils.GetGameObject("UI/Popups/ConsumeCoupon");
-        enterNamePopup.name = name;
-        PushPopupUI(enterNamePopup);
+        GameObject consumeCouponPopup = AssetUtils.GetGameObject("UI/Popups/ConsumeCoupon");
+        consumeCouponPopup.name = name;
+        PushPopupUI(consumeCouponPopup);
 
     }
 
@@ -458,11 +456,11 @@ public class UIManager : MonoBehaviour {
         // On the wheel the popup collapses toward the spin pack button, which is hidden while the
         // popup is open and shown again by the close button.
         if(GameManager.Instance.currentScreen == ScreenType.Wheel) {
-            SpinPackPopup spackpopup = popup.GetComponent<SpinPackPopup>();
-            SpinPackIcon spackBtn = GameManager.Instance.roulette.spinPack;
-            spackpopup.SetClosedPosition(spackBtn.transform.position);
-            spackBtn.ToInvisible();
-            spackpopup.AddOnCloseBtnClick(spackBtn.ToVisible);
+            SpinPackPopup spinPackPopup = popup.GetComponent<SpinPackPopup>();
+            SpinPackIcon spinPackButton = GameManager.Instance.roulette.spinPack;
+            spinPackPopup.SetClosedPosition(spinPackButton.transform.position);
+            spinPackButton.ToInvisible();
+            spinPackPopup.AddOnCloseBtnClick(spinPackButton.ToVisible);
         }
 
     }
