@@ -77,8 +77,8 @@ public class CommonAnimations {
 	public static void ShowKidGivesParticlesAnimation(ProductType productType, int productAmount, ParticleSystem.Burst[] bursts = null, float animationTimeAddition = 0.0f) {
 		// The localization key comes from the lowercased enum name, so ProductType.Gold reads
 		// "+x_gold" and needs a format slot for the amount.
-		var text = string.Format(Localize.Get("+x_" + productType.ToString().ToLower()), Utils.NumberToShortString(productAmount, 3, 0));
-		ShowPlusProductText(text, 0.7f + animationTimeAddition);
+		var plusProductText = string.Format(Localize.Get("+x_" + productType.ToString().ToLower()), Utils.NumberToShortString(productAmount, 3, 0));
+		ShowPlusProductText(plusProductText, 0.7f + animationTimeAddition);
 		DOVirtual.DelayedCall(0.5f, () => ShowKidGivesAnimation(1.0f + animationTimeAddition), false);
 		DOVirtual.DelayedCall(0.8f, () => {
 			if(bursts == null) {

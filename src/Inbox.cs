@@ -110,15 +110,15 @@ public class Inbox : MonoBehaviour {
 
 			// Get the profile picture
 			Transform playerTransform = itemTransform.Find("PlayerImage");
-			string islName = message.GetString("currIsland");
+			string islandName = message.GetString("currIsland");
 			// Senders with no island fall back to the "Greek" icon, so the atlas key is always
 			// "player_icon_" plus a name.
-			if (string.IsNullOrEmpty(islName)) {
-				islName = "Greek";
+			if (string.IsNullOrEmpty(islandName)) {
+				islandName = "Greek";
 			}
 
 			Image playerIcon = playerTransform.Find("IconMask/Icon").GetComponent<Image>();
-			playerIcon.sprite = PlayerUI.PlayerIconsAtlas["player_icon_" + islName];
+			playerIcon.sprite = PlayerUI.PlayerIconsAtlas["player_icon_" + islandName];
 			string fbUserId = message.GetString("fbUserID");
 			if (!string.IsNullOrEmpty(fbUserId)) {
 				// Downloads may finish in any order; each callback still counts, even when the

@@ -13,8 +13,8 @@ public class Message : Popup
 
     public static Message Display(string titleKey, string contentKey, string buttonTextKey = "ok")
     {
-        var o = AssetUtils.GetGameObject("UI/Popups/Message");
-        var message = o.GetComponent<Message>();
+        var popup = AssetUtils.GetGameObject("UI/Popups/Message");
+        var message = popup.GetComponent<Message>();
         message.m_title.text = Localize.Get(titleKey);
         // The content text component is passed to Localize.Get here, unlike title and button, so
         // its lookup can use that component.
@@ -24,7 +24,7 @@ public class Message : Popup
         // Pushed only when a UI manager exists; otherwise the popup is shown but not tracked on
         // the popup stack.
         if (null != UIManager.Instance)
-            UIManager.Instance.PushPopupUI(o);
+            UIManager.Instance.PushPopupUI(popup);
         return message;
     }
 

@@ -14,7 +14,7 @@ public class WatchAd : Popup
     /// <summary>
     /// -1 forces the first Update to refresh.
     /// </summary>
-    int m_lastSetState = -1;
+    int m_lastSetStateTime = -1;
 
     protected override void Awake()
     {
@@ -46,13 +46,13 @@ public class WatchAd : Popup
 			return;
 
         // Refreshes only when at least one server second has passed since the last SetState.
-        if (GameState.Instance.EstimatedServerTime - m_lastSetState >= 1)
+        if (GameState.Instance.EstimatedServerTime - m_lastSetStateTime >= 1)
             SetState();
     }
 
     void SetState()
     {
-        m_lastSetState = GameState.Instance.EstimatedServerTime;
+        m_lastSetStateTime = GameState.Instance.EstimatedServerTime;
         // The image is grey whenever the offer is unavailable, including while the ad is still
         // loading.
         m_image.GetComponent<GrayScale>().enabled = !m_freeOffer.IsAvailable();
